@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class ActionPlacesParent : MonoBehaviour
+{
+	[SerializeField]
+	private ActionPlace[] _places;
+	
+	[SerializeField]
+	private ActionPlace _empty;
+
+	/// <summary>
+	/// Returns the first place whose own GameObject is active and ignores parent activity. Falls
+	/// back to the empty place when none is active.
+	/// </summary>
+	public ActionPlace GetActiveActionPlace()
+	{
+		foreach (var VARIABLE in _places)
+		{
+			if (VARIABLE.gameObject.activeSelf)
+			{
+				return VARIABLE;
+			}
+		}
+		return _empty;
+	}
+}
