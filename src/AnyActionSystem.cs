@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Controllers;
 using Cysharp.Threading.Tasks;
-using EditorScripts;
-using Infrastructure.Data;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

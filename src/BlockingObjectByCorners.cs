@@ -64,7 +64,7 @@ public class BlockingObjectByCorners : MonoBehaviour
                 polygonPoints[i] = Vector2.zero;
         }
 
-        TileNode[] allNodes = TilemapPathfinding.Instance.GetAllNodes();
+        List<TileNode> allNodes = TilemapPathfinding.Instance.GetAllNodes();
 
         foreach (TileNode node in allNodes)
         {

@@ -90,7 +90,8 @@ public enum EHomeItem
     Brush,
     Fish,
     Suitcase,
-    Alarm
+    Alarm,
+    Computer
 }
 
 /// <summary>

@@ -288,11 +288,11 @@ public class MiniatureMenuVisual : UiIniter
     /// <summary>
     /// Returns true when the shown panel changes kind, bought to unbought or the reverse, so the
     /// strip jumps instead of sliding under a panel swap. It also returns true when the previous
-    /// miniature is Miniatures.First. Two miniatures in the same state return false and animate.
+    /// miniature is none, as before any was shown. Two miniatures in the same state return false and animate.
     /// </summary>
     private bool IsShowImidiatly()
     {
-        if (_miniatureMenuSystem.PreviousShownMiniature == Miniatures.First)
+        if (_miniatureMenuSystem.PreviousShownMiniature == EMiniatureModelType.none)
         {
             return true;
         }

@@ -351,8 +351,8 @@ public class MiniaturePaintSystem : MonoBehaviour, ISave, ILoad
         if (CurrentMiniatureAtWork == null)
             return;
 
-        // A saved figure of type NONE is treated as empty, and the in-progress state is dropped.
-        if (CurrentMiniatureAtWork.MiniatureModelType == EMiniatureModelType.NONE)
+        // A saved figure of type none is treated as empty, and the in-progress state is dropped.
+        if (CurrentMiniatureAtWork.MiniatureModelType == EMiniatureModelType.none)
         {
             CurrentMiniatureAtWork = null;
             CurrentMiniatureData = null;

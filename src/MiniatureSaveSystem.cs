@@ -90,8 +90,8 @@ public class MiniatureSaveSystem : MonoBehaviour, ISave, ILoad
         for (int i = 0; i < _shelfPlaces.Count; i++)
         {
             EMiniatureModelType saveType = savedPlaceses[i].miniatureType;
-            // NONE marks an empty place; empty places are left untouched, not cleared.
-            if (saveType != EMiniatureModelType.NONE)
+            // none marks an empty place; empty places are left untouched, not cleared.
+            if (saveType != EMiniatureModelType.none)
                 _shelfPlaces[i].PlaceMiniature(saveType, MiniaturesConfig.GetMiniatureRoomSprite(saveType));
         }
     }
