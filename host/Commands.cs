@@ -76,6 +76,8 @@ public static class Commands
 			foreach (IPointerExitHandler handler in Hovered.GetComponents<IPointerExitHandler>())
 				handler.OnPointerExit(data);
 		Hovered = target;
+		// The desktop window's resizable edge is the scene's WindowEdge.
+		DesktopWindow.PointerOverResizable = target != null && target.name == "WindowEdge";
 		if (target != null)
 			foreach (IPointerEnterHandler handler in target.GetComponents<IPointerEnterHandler>())
 				handler.OnPointerEnter(data);
@@ -94,6 +96,9 @@ public static class Commands
 			handler.OnPointerUp(data);
 		foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
 			handler.OnPointerClick(data);
+		// A click on the room strip is a click on the desktop window's room.
+		if (target.transform.IsChildOf(Scene.World.transform))
+			DesktopWindow.ClickRoom();
 		Input.PressMouse(0);
 		GameLoop.Frame();
 	}
@@ -101,14 +106,14 @@ public static class Commands
 	/// <summary>Prints what a user would see: each active object that shows something, the open windows, the character.</summary>
 	public static void Show(TextWriter output)
 	{
-		output.WriteLine($"-- time {Time.time:0.00}s");
+		output.WriteLine($"-- time {Time.time:0.00}s, window {(DesktopWindow.IsOnTop ? "on top" : "not on top")}");
 		foreach (Transform child in Scene.Root.transform)
 			Show(child.gameObject, 0, output);
 	}
 
 	static void Show(GameObject go, int depth, TextWriter output)
 	{
-		if (!go.activeSelf)
+		if (!go.activeSelf || go.transform.localScale.x == 0f || go.transform.localScale.y == 0f)
 			return;
 		CanvasGroup group = go.GetComponent<CanvasGroup>();
 		if (group != null && group.alpha <= 0f)
@@ -151,7 +156,7 @@ public static class Commands
 				return button.interactable ? "button" : "button (off)";
 			case Image image when image.enabled:
 				return image.type == Image.Type.Filled ? $"fill {image.fillAmount:0.###}" : image.sprite != null ? $"image {image.sprite.name}" : null;
-			case SpriteRenderer sprite when sprite.enabled && sprite.sprite != null:
+			case SpriteRenderer sprite when sprite.enabled && sprite.sprite != null && sprite.color.a > 0f:
 				return $"sprite {sprite.sprite.name}";
 			case Animator animator when animator.enabled:
 				return $"at ({c.transform.position.x:0.##}, {c.transform.position.y:0.##}) playing {State(animator)}";

@@ -2,8 +2,6 @@
 // ScriptableObject data (Data/*.json) and the prefab templates. Fields that point at the world's or the UI's
 // objects are set by SceneWorld.cs and SceneUi.cs, which are built after this part.
 using System;
-using System.Runtime.CompilerServices;
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -57,8 +55,6 @@ public static partial class Scene
 
 	static partial void BuildSystems()
 	{
-		if (!AssetJson.Converters.Contains(GroupReader))
-			AssetJson.Converters.Add(GroupReader);
 		GameItemsData = Asset<GameItemsData>("GameItemsData");
 		MarketPreviews = Asset<SO_MarketPreviews>("SO_MarketPreviews");
 		ActionFreshConfig = Asset<SO_ActionFreshConfig>("SO_ActionFreshConfig");
@@ -123,25 +119,7 @@ public static partial class Scene
 	static MiniaturePreview MiniaturePreviewTemplate(string name)
 	{
 		GameObject go = Obj(name, Prefabs, ui: true);
-		Image sparks = Add<Image>(Obj("Sparks", go, false, true));
-		sparks.sprite = Blank("sparks");
-		return Add<MiniaturePreview>(go, "_image", Add<Image>(Obj("Icon", go, ui: true)), "_sparks", sparks, "_canvasGroup", Add<CanvasGroup>(go));
-	}
-
-	static readonly JsonConverter GroupReader = new Uninitialized<MiniaguresGroup>();
-
-	/// <summary>Reads a type that has no parameterless constructor (MiniaguresGroup's is a copy constructor) as Unity does: without calling one.</summary>
-	class Uninitialized<T> : JsonConverter<T>
-	{
-		public override T ReadJson(JsonReader reader, Type objectType, T existing, bool hasExisting, JsonSerializer serializer)
-		{
-			T value = (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
-			serializer.Populate(reader, value);
-			return value;
-		}
-
-		public override bool CanWrite => false;
-
-		public override void WriteJson(JsonWriter writer, T value, JsonSerializer serializer) => throw new NotSupportedException();
+		return Add<MiniaturePreview>(go, "_image", Add<Image>(Obj("Icon", go, ui: true)),
+			"_sparks", Add<Image>(Obj("Sparks", go, false, true), "sprite", Blank("sparks")), "_canvasGroup", Add<CanvasGroup>(go));
 	}
 }

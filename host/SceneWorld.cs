@@ -41,7 +41,7 @@ public static partial class Scene
 		(EHomeItem.Console, 3, 21, 5, 0, 0, -1, -1, EAnyType.none, 0, 0),
 		(EHomeItem.Computer, 1, 8, 0, 2, 2, -1, -1, EAnyType.none, 0, 0),
 		(EHomeItem.Coffee, 1, 23, 5, 1, 1, -1, -1, EAnyType.coffe, 23, 4),
-		(EHomeItem.Fish, 1, 16, 2, 2, 2, -1, -1, EAnyType.none, 0, 0),
+		(EHomeItem.Fish, 1, 16, 3, 2, 2, -1, -1, EAnyType.none, 0, 0),
 		(EHomeItem.Cat, 1, 5, 5, 0, 0, -1, -1, EAnyType.none, 0, 0),
 		(EHomeItem.Plant, 1, 7, 5, 1, 1, -1, -1, EAnyType.plant, 7, 4),
 		(EHomeItem.Alarm, 2, 11, 5, 0, 0, -1, -1, EAnyType.none, 0, 0),
@@ -59,8 +59,8 @@ public static partial class Scene
 		{ (EAnyType.chips, 22, 2), (EAnyType.pushups, 18, 0), (EAnyType.read, 4, 2), (EAnyType.smoke, 0, 1), (EAnyType.warmup, 13, 1) };
 	static readonly (int x, int y)[] PointsOfInterest = { (3, 1), (6, 3), (11, 1), (18, 3), (22, 1) };
 
-	// Animator states: "state[=timing entry][*] | events". The length is the effectiveDuration of the timing entry (the
-	// state's own name when none is given; 1 s when the data has none); * loops; events are fraction-of-clip:method,
+	// Animator states: "state[=timing entry or seconds][*] | events". The length is the effectiveDuration of the timing entry
+	// (the state's own name when none is given; 1 s when the data has none) or the seconds given; * loops; events are fraction-of-clip:method,
 	// sent to the animator's object as Unity's animation events are. {d} stands for the eight directions.
 	static readonly string[] CharacterStates =
 	{
@@ -69,14 +69,14 @@ public static partial class Scene
 		"Work_box | 0:HideBox 0.9:ShowBox",
 		"Work_window_start | 0:HidePrimers 0.5:PlaySoundShakePaint", "Work_window_idle* | 0.5:PlaySoundSprayPaint", "Work_window_end | 0.9:ShowPrimers",
 		"Work_table_place_mini_on_table", "Work_table_sit=Work_table_sit_down | 0:HideTable", "Work_table_take_brush | 0.5:PlaySoundDrippingBrush",
-		"Work_table_idle* | 0.5:PlaySoundPainting", "Work_table_idle_look* | 0.5:PlaySoundDrippingBrush", "Work_table_idle_tired*",
+		"Work_table_idle=4* | 0.5:PlaySoundPainting", "Work_table_idle_look=4* | 0.5:PlaySoundDrippingBrush", "Work_table_idle_tired=4*",
 		"Work_table_finish_painting | 0.5:PlayVfx 0.9:HideUnfinishedMini", "Work_table_stand=Work_table_stand_up | 0.9:ShowTable",
 		"Burnout_table_stand_up | 0.9:ShowTable",
 		"Work_photo_take_photo_0 | 0:HidePhotoCamera 0.9:HideMiniOnPhoto", "Work_photo_take_photo_1=Work_photo_take_photo_0 | 0:HidePhotoCamera 0.9:HideMiniOnPhoto",
 		"Work_photo_take_photo_2=Work_photo_take_photo_0 | 0:HidePhotoCamera 0.9:HideMiniOnPhoto",
-		"Sleep_sofa_start | 0.5:HidePlaid", "Sleep_sofa_idle* | 0:PlaySoundSleep", "Sleep_sofa_end | 0.5:ShowPlaid", "Burnout_sleep_sofa_end | 0.5:ShowPlaid",
-		"Sleep_bed_start=Sleep_sofa_start | 0.5:HidePlaidBed", "Sleep_bed_idle* | 0:PlaySoundSleep", "Sleep_bed_end=Sleep_sofa_end | 0.5:ShowPlaidBed",
-		"Burnout_sleep_bed_end=Burnout_sleep_sofa_end | 0.5:ShowPlaidBed", "Depression_idle* | 0.5:PlaySoundCrying", "Depression_end",
+		"Sleep_sofa_start | 0.5:HidePlaid 0.9:PlaySoundSleep", "Sleep_sofa_idle*", "Sleep_sofa_end | 0.5:ShowPlaid", "Burnout_sleep_sofa_end | 0.5:ShowPlaid",
+		"Sleep_bed_start=Sleep_sofa_start | 0.5:HidePlaidBed 0.9:PlaySoundSleep", "Sleep_bed_idle*", "Sleep_bed_end=Sleep_sofa_end | 0.5:ShowPlaidBed",
+		"Burnout_sleep_bed_end=Burnout_sleep_sofa_end | 0.5:ShowPlaidBed", "Depression_idle=4* | 0.5:PlaySoundCrying", "Depression_end",
 		"Chips_start", "Chips_idle | 0.95:PlayChips", "Chips_eat | 0.3:PlaySoundChips 0.95:PlayChips", "Chips_end",
 		"Coffe_start", "Coffe_idle | 0.95:PlayCoffe", "Coffe_drink | 0.95:PlayCoffe", "Coffe_end",
 		"Read_start", "Read_idle | 0.95:PlayRead", "Read_nextpage | 0.95:PlayRead", "Read_end",
@@ -99,11 +99,13 @@ public static partial class Scene
 	};
 	static readonly string[] TvScreenStates = { "Off", "Film_1*", "Film_2*", "Film_3*", "Film_4*", "Change_channel", "Game_1*", "Game_2*", "Game_3*" };
 
-	static void BuildWorld()
+	static partial void BuildWorld()
 	{
 		MainCamera = Add<Camera>(Obj("MainCamera"));
 		MainCamera.transform.position = new Vector3(0f, 0f, -10f);
 		TransparentWindowAndDragger = Add<TransparentWindowAndDragger>(Obj("TransparentWindowAndDragger"));
+		// The desktop window's resizable edge: `hover WindowEdge` puts the pointer on it.
+		Obj("WindowEdge");
 		World = Obj("World");
 
 		BuildFloor();
@@ -229,7 +231,7 @@ public static partial class Scene
 			homeItems.Add(new HomeItem { type = item.type, upgrades = levels.Select(r => new Upgrade { roomObject = r }).ToArray() });
 		}
 		Suitcase = RoomObjects[EHomeItem.Suitcase][0];
-		SpriteRenderer Sprite(EHomeItem type, int level) => RoomObjects[type][level].GetComponent<SpriteRenderer>();
+		SpriteRenderer RendererOf(EHomeItem type, int level) => RoomObjects[type][level].GetComponent<SpriteRenderer>();
 
 		// Things inside the furniture that the animations hide and show.
 		SpriteRenderer plaidSofa = Thing("PlaidSofa", RoomObjects[EHomeItem.Bed][0].gameObject, 2, 4.5f, "plaid_sofa").GetComponent<SpriteRenderer>();
@@ -251,9 +253,9 @@ public static partial class Scene
 		HideObjectsForAnimations = Add<HideObjectsForAnimations>(Obj("HideObjectsForAnimations", World), "_primers", primers,
 			"_plaidSofa", plaidSofa, "_plaidBed", plaidBed, "_box", box.GetComponent<SpriteRenderer>(),
 			"_table", table.GetComponent<SpriteRenderer>(), "_chair", chair, "_unfinishedMini", unfinishedMini, "_finishedMini", finishedMini,
-			"_miniOnPhoto", miniOnPhoto, "_photos", new[] { Sprite(EHomeItem.Photo, 0), Sprite(EHomeItem.Photo, 1), Sprite(EHomeItem.Photo, 2) },
-			"_tvChairs", new[] { Sprite(EHomeItem.Armchair, 0), Sprite(EHomeItem.Armchair, 1) }, "_layerShow", 10, "_layerHide", 0,
-			"_suitcase", Sprite(EHomeItem.Suitcase, 0));
+			"_miniOnPhoto", miniOnPhoto, "_photos", new[] { RendererOf(EHomeItem.Photo, 0), RendererOf(EHomeItem.Photo, 1), RendererOf(EHomeItem.Photo, 2) },
+			"_tvChairs", new[] { RendererOf(EHomeItem.Armchair, 0), RendererOf(EHomeItem.Armchair, 1) }, "_layerShow", 10, "_layerHide", 0,
+			"_suitcase", RendererOf(EHomeItem.Suitcase, 0));
 		Add<MiniatureAnimationsController>(Obj("MiniatureAnimationsController", World), "_finishedMiniatureOnTable", finishedMini,
 			"_unFinishedMiniatureOnTable", unfinishedMini, "_finishedMiniatureOnPhoto", miniOnPhoto);
 
@@ -262,7 +264,7 @@ public static partial class Scene
 		ActionPlace tvFloor = ActionPlace(Obj("TvFloorPlace", World), EHomeItem.TV, 19, 4);
 		Set(SleepActionSystem, "_bedPlace", PlacesParent("BedPlaces", actionPlaces[EHomeItem.Bed]),
 			"_depressionBedPlace", ActionPlace(Obj("DepressionBedPlace", World), EHomeItem.Bed, 2, 3));
-		Set(WorkActionSystem, "_boxPlace", ActionPlace(box, EHomeItem.Any, 8, 4), "_windowPlace", ActionPlace(window, EHomeItem.Window, 13, 5),
+		Set(WorkActionSystem, "_boxPlace", ActionPlace(box, EHomeItem.Table, 8, 4), "_windowPlace", ActionPlace(window, EHomeItem.Window, 13, 5),
 			"_tablePlace", PlacesParent("TablePlaces", new List<ActionPlace> { tablePlace }),
 			"_photoPutDownMiniPlace", ActionPlace(photoStand, EHomeItem.Photo, 15, 4),
 			"_photoTakePhotoPlace", PlacesParent("PhotoPlaces", actionPlaces[EHomeItem.Photo]));
@@ -319,8 +321,8 @@ public static partial class Scene
 		Light2D deskLamp = Light("DeskLamp", World, 10, 5, true);
 		deskLamp.enabled = false;
 		Add<LightSwitcher>(deskLamp.gameObject, "_light2D", deskLamp);
-		foreach (EHomeItem lamp in new[] { EHomeItem.Lamp_1, EHomeItem.Lamp_2 })
-			Light("LampLight", RoomObjects[lamp][0].gameObject, RoomObjects[lamp][0].transform.localPosition.x, 6, true);
+		foreach (var (lamp, x) in new[] { (EHomeItem.Lamp_1, 0), (EHomeItem.Lamp_2, 16) })
+			Light("LampLight", RoomObjects[lamp][0].gameObject, x, 6, true);
 	}
 
 	/// <summary>A light whose radius follows the world's scale.</summary>
@@ -335,13 +337,12 @@ public static partial class Scene
 	/// <summary>The world position of floor cell (x, y), where its TileNode stands.</summary>
 	static Vector3 At(float x, float y) => new Vector3(-6f + x * Cell, -1.75f + y * Cell, 0f);
 
-	/// <summary>An object at cell (x, y) (world position, whatever the parent), with a sprite when one is named.</summary>
+	/// <summary>An object at cell (x, y) (world position, whatever the parent) with a sprite renderer, blank when no sprite is named.</summary>
 	static GameObject Thing(string name, GameObject parent, float x, float y, string sprite, bool active = true)
 	{
 		GameObject go = Obj(name, parent, active);
 		go.transform.position = At(x, y);
-		if (sprite != null || name != "PointOfInterest")
-			Add<SpriteRenderer>(go, "sprite", sprite == null ? null : Blank(sprite));
+		Add<SpriteRenderer>(go, "sprite", sprite == null ? null : Blank(sprite));
 		return go;
 	}
 
@@ -366,7 +367,7 @@ public static partial class Scene
 	static GameObject Dust(GameObject parent)
 	{
 		GameObject dust = Obj("Dust", parent, false);
-		Add<Animator>(dust, "runtimeAnimatorController", Controller("Dust", new[] { "Dust=Dust" }, null));
+		Add<Animator>(dust, "runtimeAnimatorController", Controller("Dust", new[] { "Dust" }, null));
 		return dust;
 	}
 
@@ -383,8 +384,9 @@ public static partial class Scene
 				string[] names = head.TrimEnd('*').Split('=');
 				if (clips.Any(c => c.name == names[0]))
 					continue;
-				AnimationEntry entry = timing?.Find(e => e.animationName == names[names.Length - 1]);
-				AnimationClip clip = new AnimationClip { name = names[0], length = entry?.effectiveDuration ?? 1f, isLooping = loop };
+				float length = names.Length > 1 && float.TryParse(names[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds) ? seconds
+					: timing?.Find(e => e.animationName == names[names.Length - 1])?.effectiveDuration ?? 1f;
+				AnimationClip clip = new AnimationClip { name = names[0], length = length, isLooping = loop };
 				foreach (string e in parts.Length > 1 ? parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0])
 					clip.AddEvent(new AnimationEvent
 					{

@@ -193,6 +193,7 @@ public class ActionSequenceController : MonoBehaviour
 				break;
 		}
 
+		Debug.Log($"TMPSEQ {Time.time:0.0} start {sequence.actionType} {sequence.time:0.0} forced={sequence.isForcedWork} next={NextActionSequence?.actionType}");
 		_sequences.Remove(sequence);
 		OnStartSequence?.Invoke(sequence.actionType);
 	}

@@ -449,6 +449,14 @@ namespace UnityEngine
 		public Vector3 localPosition { get; set; }
 		public Vector3 localScale { get; set; } = Vector3.one;
 
+		public bool IsChildOf(Transform other)
+		{
+			for (Transform t = this; t != null; t = t.parentT)
+				if (t == other)
+					return true;
+			return false;
+		}
+
 		public Transform parent
 		{
 			get { return parentT; }
