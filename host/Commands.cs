@@ -99,6 +99,9 @@ public static class Commands
 		// A click on the room strip is a click on the desktop window's room.
 		if (target.transform.IsChildOf(Scene.World.transform))
 			DesktopWindow.ClickRoom();
+		// The pointer is on the object: UI positions are screen pixels, world ones go through the camera.
+		Input.mousePosition = target.transform is RectTransform || Camera.main == null
+			? target.transform.position : Camera.main.WorldToScreenPoint(target.transform.position);
 		Input.PressMouse(0);
 		GameLoop.Frame();
 	}

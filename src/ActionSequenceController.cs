@@ -193,7 +193,6 @@ public class ActionSequenceController : MonoBehaviour
 				break;
 		}
 
-		Debug.Log($"TMPSEQ {Time.time:0.0} start {sequence.actionType} {sequence.time:0.0} forced={sequence.isForcedWork} next={NextActionSequence?.actionType}");
 		_sequences.Remove(sequence);
 		OnStartSequence?.Invoke(sequence.actionType);
 	}

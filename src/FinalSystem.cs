@@ -115,6 +115,7 @@ public class FinalSystem : MonoBehaviour, ISave, ILoad
         // Set last, so a save taken mid-sequence stores the first part as incomplete and Load
         // restarts it.
         IsFinalFirstPartCompleted = true;
+        IsInPgrogress = false;
     }
 
     private bool IsReady()

@@ -77,7 +77,7 @@ namespace DG.Tweening
 			float d = Duration;
 			bool done = loops >= 0 && time + Eps >= d * loops;
 			int loop = done ? Math.Max(loops - 1, 0) : d > 0f ? (int)(time / d) : 0;
-			float pos = Math.Min(time - loop * d, d);
+			float pos = done ? d : Math.Min(time - loop * d, d);
 			Apply(loopType == LoopType.Yoyo && loop % 2 == 1 ? d - pos : pos, loop);
 			return done;
 		}
