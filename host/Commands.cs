@@ -109,7 +109,9 @@ public static class Commands
 	/// <summary>Prints what a user would see: each active object that shows something, the open windows, the character.</summary>
 	public static void Show(TextWriter output)
 	{
-		output.WriteLine($"-- time {Time.time:0.00}s, window {(DesktopWindow.IsOnTop ? "on top" : "not on top")}");
+		ActionSequence sequence = ActionSequenceController.Instance?.CurrentActionSequence;
+		output.WriteLine($"-- time {Time.time:0.00}s, window {(DesktopWindow.IsOnTop ? "on top" : "not on top")}, "
+			+ (sequence == null ? "no sequence" : $"{sequence.actionType}{(sequence.isForcedWork ? " (forced)" : "")} {sequence.time:0}s left"));
 		foreach (Transform child in Scene.Root.transform)
 			Show(child.gameObject, 0, output);
 	}

@@ -1,4 +1,4 @@
-// The scene's game systems (issue 8): the objects the systems live on with their serialized fields, the
+// The scene's game systems: the objects the systems live on with their serialized fields, the
 // ScriptableObject data (Data/*.json) and the prefab templates. Fields that point at the world's or the UI's
 // objects are set by SceneWorld.cs and SceneUi.cs, which are built after this part.
 using System;

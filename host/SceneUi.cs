@@ -1,7 +1,7 @@
-// The scene's UI (issue 10): the room buttons and the windows they open (market, miniatures, the final miniature,
+// The scene's UI: the room buttons and the windows they open (market, miniatures, the final miniature,
 // info, settings), the sell-or-keep panel, the money and creativity counters, the mood indicator, the tooltips and
-// the saving label. Labels carry keys of Localization.csv; clickable things have plain unique names (see
-// /tmp/scene-names.md). Fields of the systems' and the world's components that point at the UI are set here.
+// the saving label. Labels carry keys of Localization.csv; clickable things have plain unique names
+// (listed in README.md). Fields of the systems' and the world's components that point at the UI are set here.
 using System.Collections.Generic;
 using System.Linq;
 using Assets.SimpleLocalization.Scripts;

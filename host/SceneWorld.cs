@@ -1,4 +1,4 @@
-// The scene's world (issue 9): the rooms' floor as a tile grid, the character and the cat with their animators,
+// The scene's world: the rooms' floor as a tile grid, the character and the cat with their animators,
 // the furniture (FurnitureManager's home items, each level a RoomObject), the TV, the lights and the room-size visual.
 // Animator states are clips built from the tables below; their lengths come from Data/AnimationTimingData.json.
 using System;
