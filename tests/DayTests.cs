@@ -33,7 +33,7 @@ public class DayTests : GameTest
 	/// <summary>Fresh enough to work long (cheat key H), the table clicked, the game at 10x.</summary>
 	internal static void ForceWorkFresh()
 	{
-		Type(Enumerable.Repeat("key H", 20).ToArray());
+		Type(Keys("H", 20));
 		Type("wait 1", "click Table", "key Alpha0");
 	}
 
@@ -103,7 +103,7 @@ public class DayTests : GameTest
 	[Fact]
 	public void TableClickForcesWorkFromTvAndFromSleepAfterTheTutorialBlink()
 	{
-		Type(Enumerable.Repeat("key H", 20).ToArray());
+		Type(Keys("H", 20));
 		Type("wait 1", "hover Table", "hover MarketButton", "wait 0.3");
 		Transform outline = Commands.Find("TableOutline", TextWriter.Null)?.transform;
 		Assert.NotNull(outline);

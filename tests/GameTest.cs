@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -32,6 +33,26 @@ public abstract class GameTest : IDisposable
 			Commands.Execute(line, output);
 		return output.ToString();
 	}
+
+	/// <summary>Runs typed lines and returns what the game logged and the speaker played meanwhile.</summary>
+	protected static string Logged(params string[] lines)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			Type(lines);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
+	/// <summary>The same key pressed that many times.</summary>
+	protected static string[] Keys(string key, int times) => Enumerable.Repeat("key " + key, times).ToArray();
 
 	public void Dispose()
 	{

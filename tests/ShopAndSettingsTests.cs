@@ -13,25 +13,6 @@ public class ShopAndSettingsTests : GameTest
 
 	internal static string Label(string name) => Get<TextMeshProUGUI>(name).text;
 
-	internal static string[] Keys(string key, int times) => Enumerable.Repeat("key " + key, times).ToArray();
-
-	/// <summary>What the speaker let one hear while the lines ran.</summary>
-	internal static string Heard(params string[] lines)
-	{
-		TextWriter console = Console.Out;
-		StringWriter heard = new StringWriter();
-		Console.SetOut(heard);
-		try
-		{
-			Type(lines);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return heard.ToString();
-	}
-
 	/// <summary>Opens the market and buys, in each category, the item that many clicks to the right.</summary>
 	static void Shop(params (string category, int right)[] buys)
 	{
@@ -80,10 +61,10 @@ public class ShopAndSettingsTests : GameTest
 		Type(Enumerable.Repeat(new[] { "click MarketRight", "wait 0.1" }, 4).SelectMany(l => l).Append("click BuyButton").ToArray());
 		float ring = Time.time + 600f;
 		Assert.Equal(0, Scene.FurnitureManager.GetItemsLevel(EHomeItem.Alarm));
-		Assert.DoesNotContain("An_AlarmClock", Heard("click MarketClose", FormattableString.Invariant($"wait {(ring + 20f - Time.time) / 10f:0.00}")));
+		Assert.DoesNotContain("An_AlarmClock", Logged("click MarketClose", FormattableString.Invariant($"wait {(ring + 20f - Time.time) / 10f:0.00}")));
 		Assert.False(forced);
 
-		Assert.Contains("one-shot event:/An_AlarmClock", Heard(Keys("H", 21).Append("wait 1").ToArray()));
+		Assert.Contains("one-shot event:/An_AlarmClock", Logged(Keys("H", 21).Append("wait 1").ToArray()));
 		Assert.True(forced);
 		string lazy = Type("hover Mood", "wait 0.1", "show");
 		Assert.Contains("Mood: sprite mood_lazy", lazy);
@@ -198,7 +179,7 @@ public class ShopAndSettingsTests : GameTest
 	{
 		Type("click SettingsButton", "wait 0.5", "click SoundTab", "wait 0.5");
 		Assert.Equal("Lo-fi", Label("PlaylistName"));
-		string heard = Heard("set MusicSlider 40", "set SfxSlider 25", "set InterfaceSlider 70", "click PlaylistRight");
+		string heard = Logged("set MusicSlider 40", "set SfxSlider 25", "set InterfaceSlider 70", "click PlaylistRight");
 		Assert.Equal("40%", Label("MusicPercent"));
 		Assert.Equal(0.4f, Volume("bus:/Music"), 3);
 		Assert.Equal(0.25f, Volume("bus:/SFX/An"), 3);
@@ -305,16 +286,16 @@ public class ShopAndSettingsRuleTests : GameTest
 	[Fact]
 	public void FreshnessStaysInBoundsAndBurnsOutOnlyAtZeroWhileWorking()
 	{
-		Type(ShopAndSettingsTests.Keys("H", 25));
+		Type(Keys("H", 25));
 		Assert.Equal(Scene.ActionFreshConfig.MaxFreshOverLimit, Scene.FreshSystem.FreshValue);
 
-		Type(ShopAndSettingsTests.Keys("J", 25).Append("wait 0.1").ToArray());
+		Type(Keys("J", 25).Append("wait 0.1").ToArray());
 		Assert.False(Scene.FreshSystem.IsBurnOut);
 		Assert.InRange(Scene.FreshSystem.FreshValue, 0.0001f, 1f);
 
 		Type("click Table", "wait 1");
 		Assert.True(Scene.FreshSystem.IsBurnOut);
-		Type(ShopAndSettingsTests.Keys("H", 3).Append("wait 2").ToArray());
+		Type(Keys("H", 3).Append("wait 2").ToArray());
 		Assert.Equal(0f, Scene.FreshSystem.FreshValue);
 	}
 

@@ -43,23 +43,6 @@ public class WorldTests : GameTest
 		throw new Xunit.Sdk.XunitException($"never shown: {pattern}\n{Type("show")}");
 	}
 
-	/// <summary>Runs lines and returns what the game logged meanwhile.</summary>
-	static string Logged(params string[] lines)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try
-		{
-			Type(lines);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return log.ToString();
-	}
-
 	static Vector3 PositionOf(string name) => Commands.Find(name, TextWriter.Null).transform.position;
 
 	[Fact]
@@ -144,7 +127,7 @@ public class WorldTests : GameTest
 		Assert.NotEqual(bed, Scene.Cat.transform.position);
 
 		ShowWhen(@"Character: .* playing Work_table_idle", 0.5f, 20);
-		Type(Enumerable.Repeat("key J", 21).ToArray());
+		Type(Keys("J", 21));
 		Assert.True(Scene.FreshSystem.IsBurnOut);
 		Type("key Alpha0");
 		ShowWhen(@"Character: .* playing Burnout_sleep_sofa_end", 0.2f, 150);
