@@ -22,6 +22,7 @@ public class DigitsVisual : MonoBehaviour
     private Ease ease = Ease.OutCubic;
     private int _currentValue = 0;
     private List<Vector3> _originalPositions;
+    private Sequence _sequence;
 
     private void Awake()
     {
@@ -43,7 +44,9 @@ public class DigitsVisual : MonoBehaviour
         int[] oldDigits = GetDigitsArray(_currentValue);
         int[] newDigits = GetDigitsArray(number);
 
-        var sequence = DOTween.Sequence();
+        // Stops the previous change first, so its OnComplete cannot overwrite this value.
+        _sequence?.Kill();
+        var sequence = _sequence = DOTween.Sequence();
 
         for (int i = 0; i < digitSlots.Count; i++)
         {

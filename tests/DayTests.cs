@@ -205,6 +205,8 @@ public class DayTests : GameTest
 	[Fact]
 	public void SleepWakesUpSavesFourFilesAndASecondStartRestores()
 	{
+		Type("wait 1");
+		ShopAndSettingsTests.Shop(("Category_furniture", 1));
 		Type("key Alpha0");
 		Assert.True(Until(() => Scene.SleepActionSystem.SleepPhase == SleepPhases.idle, 45f));
 		Assert.StartsWith("Sleep_sofa", Playing(Type("show"), "Character"));
@@ -220,7 +222,9 @@ public class DayTests : GameTest
 		Type("wait 0.1");
 		Assert.Equal(EPlayerAction.work, Current.actionType);
 		Assert.Equal(fresh, Scene.FreshSystem.FreshValue, 0.5f);
-		Assert.Equal("days_value: \"2\"", Line(Type("click InfoButton", "click StatisticsTab", "wait 1", "show"), "days_value"));
+		string info = Type("click InfoButton", "click StatisticsTab", "wait 1", "show");
+		Assert.Equal("days_value: \"2\"", Line(info, "days_value"));
+		Assert.Equal("750", Digits(info, "MoneyCounter"));
 	}
 }
 

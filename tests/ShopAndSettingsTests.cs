@@ -14,7 +14,7 @@ public class ShopAndSettingsTests : GameTest
 	internal static string Label(string name) => Get<TextMeshProUGUI>(name).text;
 
 	/// <summary>Opens the market and buys, in each category, the item that many clicks to the right.</summary>
-	static void Shop(params (string category, int right)[] buys)
+	internal static void Shop(params (string category, int right)[] buys)
 	{
 		Type("click MarketButton", "wait 0.5");
 		foreach (var (category, right) in buys)
