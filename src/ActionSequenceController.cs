@@ -89,9 +89,9 @@ public class ActionSequenceController : MonoBehaviour
 		_sequences.Clear();
 		foreach (ActionConfig config in _actionsConfig.ActionConfigs.OrderBy(entry => GameTimeSystem.Instance.GetGameMinutesFromHours(entry.Hour, entry.Minute)))
 		{
-			// Sleep has no duration here: it comes from OnReadyToSleep.
+			// Sleep has no duration here: it comes from OnReadyToSleep. After the finale there is no work.
 			float duration = GetActionSystem(config.Action).Duration;
-			if (duration > 0)
+			if (duration > 0 && !(config.Action == EPlayerAction.work && FinalSystem.Instance.IsFinalSecondPartCompleted))
 			{
 				_sequences.Add(new ActionSequence(config.Action, duration));
 			}
@@ -295,13 +295,18 @@ public class ActionSequenceController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Keeps work painting until the burnout can begin.
+	/// Keeps work painting until the burnout can begin; a burnout found at wake-up starts work for
+	/// that time.
 	/// </summary>
 	public void AddTimeToWorkSequenceIfBurnout(float time)
 	{
 		if (CurrentActionSequence?.actionType == EPlayerAction.work)
 		{
 			CurrentActionSequence.time += time;
+		}
+		else
+		{
+			StartSequence(new ActionSequence(EPlayerAction.work, time));
 		}
 	}
 

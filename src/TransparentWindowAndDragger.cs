@@ -27,9 +27,9 @@ public class TransparentWindowAndDragger : MonoBehaviour
 
 	private void Update()
 	{
-		// Raised only when the pointer crosses the edge, not every frame it stays there.
+		// Raised every frame the pointer stays on the edge, and once when it leaves.
 		bool isMouseOverResizable = DesktopWindow.PointerOverResizable;
-		if (isMouseOverResizable == _isMouseOverResizable)
+		if (!isMouseOverResizable && !_isMouseOverResizable)
 		{
 			return;
 		}

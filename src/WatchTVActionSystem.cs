@@ -39,9 +39,15 @@ public class WatchTVActionSystem : ActionSystem, IActionExecutable, ISave, ILoad
 	public event Action OnGetAchivement;
 
 	/// <summary>
+	/// The armchair level chosen on the way to the TV, -1 for the floor; kept for the rest of that
+	/// watch, since WatchTvAnimationMixer plays the stand-up of the seat it sat down on.
+	/// </summary>
+	public int ArmchairLevel { get; private set; } = -1;
+
+	/// <summary>
 	/// Armchair level -1 (none, the floor) gives 0, as WatchTvAnimationMixer picks its clips.
 	/// </summary>
-	private int ArmchairIndex => FurnitureManager.Instance.GetItemsLevel(EHomeItem.Armchair) + 1;
+	private int ArmchairIndex => ArmchairLevel + 1;
 
 	private int TvLevel => FurnitureManager.Instance.GetItemsLevel(EHomeItem.TV);
 
@@ -57,6 +63,7 @@ public class WatchTVActionSystem : ActionSystem, IActionExecutable, ISave, ILoad
 	private async UniTask ActivateTvSequence(CancellationToken token)
 	{
 		_tvActivity = FurnitureManager.Instance.HasItem(EHomeItem.Console) ? TvActivityTypes.playGames : TvActivityTypes.watchTV;
+		ArmchairLevel = FurnitureManager.Instance.GetItemsLevel(EHomeItem.Armchair);
 
 		await CharacterMovement.Instance.MoveToAsync(TilemapPathfinding.Instance.WorldToGrid(_tvPlace.GetActiveActionPlace().ActionPosition), token);
 		if (token.IsCancellationRequested) return;

@@ -48,7 +48,7 @@ public class WatchTvAnimationMixer : MonoBehaviour
   /// </summary>
   public void PlaySitDown()
   {
-    switch (FurnitureManager.Instance.GetItemsLevel(EHomeItem.Armchair))
+    switch (ActionController.Instance.WatchTVActionSystem.ArmchairLevel)
     {
       case -1:
         _animator.Play(START_FLOOR, 0, 0f);
@@ -67,12 +67,11 @@ public class WatchTvAnimationMixer : MonoBehaviour
   }
   
   /// <summary>
-  /// Should match the level used at sit-down, otherwise the stand-up clip starts from a different
-  /// seat.
+  /// Uses the level kept since sit-down, so the stand-up clip starts from the same seat.
   /// </summary>
   public void PlayStandUp()
   {
-    switch (FurnitureManager.Instance.GetItemsLevel(EHomeItem.Armchair))
+    switch (ActionController.Instance.WatchTVActionSystem.ArmchairLevel)
     {
       case -1:
         _animator.Play(END_FLOOR, 0, 0f);
@@ -91,7 +90,7 @@ public class WatchTvAnimationMixer : MonoBehaviour
   
   public void PlayClick()
   {
-    switch (FurnitureManager.Instance.GetItemsLevel(EHomeItem.Armchair))
+    switch (ActionController.Instance.WatchTVActionSystem.ArmchairLevel)
     {
       case -1:
         _animator.Play(CLICK_FLOOR, 0, 0f);
@@ -110,7 +109,7 @@ public class WatchTvAnimationMixer : MonoBehaviour
   
   public void PlayWatchIdle()
   {
-    switch (FurnitureManager.Instance.GetItemsLevel(EHomeItem.Armchair))
+    switch (ActionController.Instance.WatchTVActionSystem.ArmchairLevel)
     {
       case -1:
         _animator.Play(WATCH_IDLE_FLOOR, 0, 0f);
@@ -129,7 +128,7 @@ public class WatchTvAnimationMixer : MonoBehaviour
   
   public void PlayGamepadShow()
   {
-    switch (FurnitureManager.Instance.GetItemsLevel(EHomeItem.Armchair))
+    switch (ActionController.Instance.WatchTVActionSystem.ArmchairLevel)
     {
       case -1:
         _animator.Play(GAMEPAD_SHOW_FLOOR, 0, 0f);
@@ -148,7 +147,7 @@ public class WatchTvAnimationMixer : MonoBehaviour
   
   public void PlayGamepadHide()
   {
-    switch (FurnitureManager.Instance.GetItemsLevel(EHomeItem.Armchair))
+    switch (ActionController.Instance.WatchTVActionSystem.ArmchairLevel)
     {
       case -1:
         _animator.Play(GAMEPAD_HIDE_FLOOR, 0, 0f);
@@ -167,7 +166,7 @@ public class WatchTvAnimationMixer : MonoBehaviour
   
   public void PlayGamepadIdle()
   {
-    switch (FurnitureManager.Instance.GetItemsLevel(EHomeItem.Armchair))
+    switch (ActionController.Instance.WatchTVActionSystem.ArmchairLevel)
     {
       case -1:
         _animator.Play(GAMEPAD_IDLE_FLOOR, 0, 0f);

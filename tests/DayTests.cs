@@ -162,12 +162,19 @@ public class DayTests : GameTest
 		Scene.Set(Scene.WatchTVActionSystem, "_tvAddictTime", 60f);
 		HashSet<string> films = new HashSet<string>();
 		HashSet<string> character = new HashSet<string>();
+		bool bought = false;
 		Type("key Alpha0");
 		Assert.True(Until(() =>
 		{
 			string show = Type("show");
 			films.Add(Playing(show, "TV_0"));
 			character.Add(Playing(show, "Character"));
+			// An armchair bought while he sits on the floor waits for the next watch.
+			if (!bought && character.Contains("Player_tv_watch_idle_floor"))
+			{
+				ShopAndSettingsTests.Shop(("Category_furniture", 1));
+				bought = true;
+			}
 			return Current.actionType == EPlayerAction.any;
 		}, 25f));
 		Type("wait 0.5");
@@ -175,6 +182,7 @@ public class DayTests : GameTest
 		Assert.True(films.Count(state => state.StartsWith("Film_")) >= 3);
 		Assert.Contains("Player_tv_watch_idle_floor", character);
 		Assert.Contains("Player_tv_end_floor", character);
+		Assert.DoesNotContain(character, state => state.EndsWith("chair_blue"));
 		Assert.Equal("Off", Playing(after, "TV_0"));
 		Assert.Contains("tv_addict", Achievements);
 	}

@@ -284,7 +284,7 @@ public class ShopAndSettingsRuleTests : GameTest
 	}
 
 	[Fact]
-	public void FreshnessStaysInBoundsAndBurnsOutOnlyAtZeroWhileWorking()
+	public void FreshnessStaysInBoundsAndABurnoutFoundAtWakeUpRunsFromWork()
 	{
 		Type(Keys("H", 25));
 		Assert.Equal(Scene.ActionFreshConfig.MaxFreshOverLimit, Scene.FreshSystem.FreshValue);
@@ -293,8 +293,14 @@ public class ShopAndSettingsRuleTests : GameTest
 		Assert.False(Scene.FreshSystem.IsBurnOut);
 		Assert.InRange(Scene.FreshSystem.FreshValue, 0.0001f, 1f);
 
-		Type("click Table", "wait 1");
+		Type("key Alpha0");
+		Assert.True(DayTests.Until(() => Scene.SleepActionSystem.SleepPhase == SleepPhases.idle, 45f));
+		// Freshness held at zero on every frame through the wake-up.
+		for (int frame = 0; frame < 1500 && !Scene.FreshSystem.IsBurnOut; frame++)
+			Type("key J");
 		Assert.True(Scene.FreshSystem.IsBurnOut);
+		Assert.Equal(EPlayerAction.work, DayTests.Current.actionType);
+		Assert.True(DayTests.Until(() => Scene.ActionSequenceController.IsPaused, 30f));
 		Type(Keys("H", 3).Append("wait 2").ToArray());
 		Assert.Equal(0f, Scene.FreshSystem.FreshValue);
 	}

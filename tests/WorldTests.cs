@@ -110,6 +110,8 @@ public class WorldTests : GameTest
 		Assert.Contains(Scene.MiniaturePaintSystem.SavedMiniatures, m => m.MiniatureModelType == EMiniatureModelType.kevil);
 		Assert.DoesNotContain("CreativityName", Type("click InfoButton", "wait 1", "show"));
 		Assert.Equal("Freedom", Commands.Find("FreshName", TextWriter.Null).GetComponent<TMPro.TMP_Text>().text);
+		Assert.True(DayTests.Until(() => SaveSystem.Data.currentDay == 10, 130f));
+		Assert.NotEqual(EPlayerAction.work, DayTests.Current.actionType);
 	}
 
 	[Fact]
@@ -150,6 +152,7 @@ public class WorldTests : GameTest
 		Assert.DoesNotContain("Primers: sprite primers", ShowWhen(@"Character: .* playing Work_window_idle"));
 
 		Assert.Contains("ResizeVisual: sprite resize_window", Type("hover WindowEdge", "wait 1", "show"));
+		Assert.Contains("ResizeVisual: sprite resize_window", Type("wait 4", "show"));
 		Type("click MarketButton", "click Category_furniture", "wait 1", "click MarketRight", "wait 1");
 		Assert.Contains("ItemTitle: \"Armchair\"", Type("show"));
 		Transform armchair = Scene.RoomObjects[EHomeItem.Armchair][0].transform;
