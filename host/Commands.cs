@@ -29,7 +29,10 @@ public static class Commands
 				GameLoop.Run(float.Parse(arg, CultureInfo.InvariantCulture));
 				break;
 			case "click":
-				Click(arg, output);
+				Click(arg, 0, output);
+				break;
+			case "rightclick":
+				Click(arg, 1, output);
 				break;
 			case "hover":
 				Hover(Find(arg, output));
@@ -43,6 +46,14 @@ public static class Commands
 				Slider slider = Find(words[1], output)?.GetComponent<Slider>();
 				if (slider != null)
 					slider.value = float.Parse(words[2], CultureInfo.InvariantCulture);
+				GameLoop.Frame();
+				break;
+			case "switch":
+				// The editor's tick on a component: every script of that object on or off.
+				GameObject ticked = Find(words[1], output);
+				if (ticked != null)
+					foreach (MonoBehaviour behaviour in ticked.GetComponents<MonoBehaviour>())
+						behaviour.enabled = words[2] == "on";
 				GameLoop.Frame();
 				break;
 			case "show":
@@ -61,10 +72,22 @@ public static class Commands
 	/// <summary>The active object of that name a user can reach, or null (said on the output).</summary>
 	public static GameObject Find(string name, TextWriter output)
 	{
-		GameObject found = Object.FindObjectsOfType<GameObject>(true).LastOrDefault(o => o.name == name && o.activeInHierarchy);
+		GameObject found = Object.FindObjectsOfType<GameObject>(true).LastOrDefault(o => o.name == name && o.activeInHierarchy && Reachable(o.transform));
 		if (found == null)
 			output.WriteLine($"no active object named {name}");
 		return found;
+	}
+
+	/// <summary>On screen and taking the pointer: no zero scale on it or a parent, no parent group faded out or letting rays through.</summary>
+	static bool Reachable(Transform t)
+	{
+		for (; t != null; t = t.parent)
+		{
+			CanvasGroup group = t.GetComponent<CanvasGroup>();
+			if (t.localScale.x == 0f || t.localScale.y == 0f || group != null && (group.alpha <= 0f || !group.blocksRaycasts))
+				return false;
+		}
+		return true;
 	}
 
 	static void Hover(GameObject target)
@@ -83,26 +106,30 @@ public static class Commands
 				handler.OnPointerEnter(data);
 	}
 
-	static void Click(string name, TextWriter output)
+	static void Click(string name, int button, TextWriter output)
 	{
 		GameObject target = Find(name, output);
 		if (target == null)
 			return;
 		Hover(target);
-		PointerEventData data = new PointerEventData();
-		foreach (IPointerDownHandler handler in target.GetComponents<IPointerDownHandler>())
-			handler.OnPointerDown(data);
-		foreach (IPointerUpHandler handler in target.GetComponents<IPointerUpHandler>())
-			handler.OnPointerUp(data);
-		foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
-			handler.OnPointerClick(data);
-		// A click on the room strip is a click on the desktop window's room.
-		if (target.transform.IsChildOf(Scene.World.transform))
-			DesktopWindow.ClickRoom();
+		// Buttons and the room answer the left button only; the right one reaches the scripts reading the mouse.
+		if (button == 0)
+		{
+			PointerEventData data = new PointerEventData();
+			foreach (IPointerDownHandler handler in target.GetComponents<IPointerDownHandler>())
+				handler.OnPointerDown(data);
+			foreach (IPointerUpHandler handler in target.GetComponents<IPointerUpHandler>())
+				handler.OnPointerUp(data);
+			foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
+				handler.OnPointerClick(data);
+			// A click on the room strip is a click on the desktop window's room.
+			if (target.transform.IsChildOf(Scene.World.transform))
+				DesktopWindow.ClickRoom();
+		}
 		// The pointer is on the object: UI positions are screen pixels, world ones go through the camera.
 		Input.mousePosition = target.transform is RectTransform || Camera.main == null
 			? target.transform.position : Camera.main.WorldToScreenPoint(target.transform.position);
-		Input.PressMouse(0);
+		Input.PressMouse(button);
 		GameLoop.Frame();
 	}
 
@@ -167,6 +194,9 @@ public static class Commands
 				return $"at ({c.transform.position.x:0.##}, {c.transform.position.y:0.##}) playing {State(animator)}";
 			case MenuWindow window:
 				return "window open";
+			// While the path tester is on, the tiles it colours: blocked, on the drawn path, under the pointer.
+			case TileNode tile when Scene.TilemapPathTester.enabled && !tile.GetComponent<SpriteRenderer>().color.Equals(Color.white):
+				return tile.IsBlocked ? "tile blocked" : tile.GetComponent<SpriteRenderer>().color.Equals(Color.green) ? "tile on path" : "tile under pointer";
 		}
 		return null;
 	}

@@ -273,15 +273,16 @@ public static partial class Scene
 		Button infoTab = UiButton("StatsTab", go, "stats", x: -300f, y: 200f), statisticTab = UiButton("StatisticsTab", go, "statistics", x: 300f, y: 200f);
 
 		GameObject info = UiObj("BaseInfo", go);
+		// The rows the finale hides; the fresh row stays to show the freedom.
 		GameObject stats = UiObj("Stats", info);
-		T SliderRow<T>(string name, string key, float y, out TextMeshProUGUI label, out TextMeshProUGUI percent) where T : BaseInfoSliderController
+		T SliderRow<T>(string name, GameObject parent, string key, float y, out TextMeshProUGUI label, out TextMeshProUGUI percent) where T : BaseInfoSliderController
 		{
-			GameObject row = UiObj(name, stats, y: y);
+			GameObject row = UiObj(name, parent, y: y);
 			label = UiLabel(name + "Name", row, key, x: -200f);
 			percent = UiLabel(name + "Percent", row, null, x: 200f);
 			return Add<T>(row, "_percentText", percent, "_slider", UiImage(name + "Bar", row, "bar", filled: true));
 		}
-		BaseInfoFreshSliderController fresh = SliderRow<BaseInfoFreshSliderController>("Fresh", null, 60f, out TextMeshProUGUI freshName, out TextMeshProUGUI freshPercent);
+		BaseInfoFreshSliderController fresh = SliderRow<BaseInfoFreshSliderController>("Fresh", info, null, 60f, out TextMeshProUGUI freshName, out TextMeshProUGUI freshPercent);
 		Image lazyIcon = UiImage("LazyIcon", fresh.gameObject, "lazy_percent", 200f);
 		lazyIcon.gameObject.SetActive(false);
 		Set(fresh, "_icon", UiImage("FreshIcon", fresh.gameObject, null, -300f), "_avatar", UiImage("Avatar", info, null, 300f, 100f),
@@ -290,8 +291,8 @@ public static partial class Scene
 			"_burnoutSprite", Blank("icon_burnout"), "_burnoutAvatarSprite", Blank("avatar_burnout"), "_burnoutName", "burnout", "_burnoutColor", new Color(0.9f, 0.3f, 0.3f),
 			"_lazySprite", Blank("icon_lazy"), "_lazyAvatarSprite", Blank("avatar_lazy"), "_lazyPercentImage", lazyIcon, "_lazyName", "lazy",
 			"_lazyColor", new Color(0.95f, 0.8f, 0.3f), "_freedomSprite", Blank("icon_freedom"), "_freedomName", "freedom", "_freedomColor", new Color(0.4f, 0.8f, 0.95f));
-		BaseInfoSliderController creativity = SliderRow<BaseInfoSliderController>("Creativity", "creativity", 0f, out _, out _);
-		BaseInfoSliderController work = SliderRow<BaseInfoSliderController>("Work", "work_progress", -60f, out _, out _);
+		BaseInfoSliderController creativity = SliderRow<BaseInfoSliderController>("Creativity", stats, "creativity", 0f, out _, out _);
+		BaseInfoSliderController work = SliderRow<BaseInfoSliderController>("Work", stats, "work_progress", -60f, out _, out _);
 		BaseInfoController baseInfo = Add<BaseInfoController>(info, "_moneyText", UiLabel("Money", info, null, x: -300f, y: 120f),
 			"_timeText", UiLabel("Time", info, null, x: 0f, y: 120f), "_freshSliderController", fresh, "_creativitSliderController", creativity,
 			"_currentWorkSliderController", work, "_canvasGroup", Add<CanvasGroup>(info), "_initers", new UiIniter[] { fresh, creativity, work },

@@ -346,11 +346,14 @@ public static partial class Scene
 		return go;
 	}
 
-	/// <summary>Blocks the cells x..x+w-1, y..y+h-1 with four corner markers around them.</summary>
+	/// <summary>
+	/// Blocks the cells x..x+w-1, y..y+h-1 with four corner markers around them, in the world beside the object:
+	/// its drop moves its sprite, not the tiles it stands on.
+	/// </summary>
 	static BlockingObjectByCorners Block(GameObject go, int x, int y, int w, int h)
 	{
 		List<Transform> corners = new[] { (x - 0.5f, y - 0.5f), (x + w - 0.5f, y - 0.5f), (x + w - 0.5f, y + h - 0.5f), (x - 0.5f, y + h - 0.5f) }
-			.Select((c, i) => Thing($"Corner_{i + 1}", go, c.Item1, c.Item2, null).transform).ToList();
+			.Select((c, i) => Thing($"{go.name}Corner_{i + 1}", World, c.Item1, c.Item2, null).transform).ToList();
 		return Add<BlockingObjectByCorners>(go, "_corners", corners);
 	}
 

@@ -101,12 +101,18 @@ namespace UnityEngine
 				Object.DestroyNow(o);
 		}
 
-		// Between tests: destroys every object (OnDisable/OnDestroy run), resets Time, Input and queues, raises OnClear.
+		// Destroys every object of the scene: OnDisable/OnDestroy run, as on quitting or unloading.
+		internal static void DestroyScene()
+		{
+			foreach (var g in objects.Where(g => g.transform.parentT == null).ToArray())
+				Object.DestroyNow(g);
+		}
+
+		// Between tests: destroys every object, resets Time, Input and queues, raises OnClear.
 		public static void Clear()
 		{
 			Install();
-			foreach (var g in objects.Where(g => g.transform.parentT == null).ToArray())
-				Object.DestroyNow(g);
+			DestroyScene();
 			objects.Clear();
 			comps.Clear();
 			starts.Clear();

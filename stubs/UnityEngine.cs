@@ -627,7 +627,7 @@ namespace UnityEngine
 			return p;
 		}
 
-		// As Unity: OnApplicationQuit to every script, PlayerPrefs written; the host stops the loop on IsQuitting.
+		// As Unity: OnApplicationQuit to every script, PlayerPrefs written, then the scene destroyed; the host stops the loop on IsQuitting.
 		public static void Quit()
 		{
 			if (IsQuitting)
@@ -637,6 +637,7 @@ namespace UnityEngine
 				if (c.awoken && !c.dead)
 					c.Msg("OnApplicationQuit");
 			PlayerPrefs.Save();
+			GameLoop.DestroyScene();
 		}
 	}
 

@@ -153,7 +153,7 @@ public class DayTests : GameTest
 		Assert.Equal(creativity, Digits(shown, "CreativityCounter"));
 		Assert.Equal(kept, Regex.Matches(shown, @"Shelf_\d+: sprite mini_knight_1_color").Count);
 		Assert.Equal(kept, Scene.MiniatureSaveSystem.GetSavedMiniaturesCount());
-		Assert.True(Commands.Find("SellPanel", TextWriter.Null).transform.localScale.x < 0.01f);
+		Assert.Null(Commands.Find("SellPanel", TextWriter.Null));
 	}
 
 	[Fact]

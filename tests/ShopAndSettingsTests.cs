@@ -198,6 +198,7 @@ public class ShopAndSettingsTests : GameTest
 		Type("click SettingsButton", "wait 0.5", "click SoundTab", "wait 0.5");
 		Assert.Equal("70%", Label("InterfacePercent"));
 		Assert.Equal(70f, Get<UnityEngine.UI.Slider>("InterfaceSlider").value);
+		Assert.Contains("no active object named OnTopToggle", Type("click OnTopToggle"));
 	}
 
 	static float Volume(string bus)

@@ -59,6 +59,7 @@ public class WorldTests : GameTest
 		Assert.Contains("OnTopToggle: toggle off", settings);
 		Type("click QuitButton");
 		Assert.True(Application.IsQuitting);
+		Assert.Null(Commands.Find("QuitButton", TextWriter.Null));
 	}
 
 	[Fact]
@@ -108,8 +109,9 @@ public class WorldTests : GameTest
 		string freedom = Type("click KeepButton", "wait 1", "show");
 		Assert.Contains("KevilMini: sprite mini_kevil_color", freedom);
 		Assert.Contains(Scene.MiniaturePaintSystem.SavedMiniatures, m => m.MiniatureModelType == EMiniatureModelType.kevil);
-		Assert.DoesNotContain("CreativityName", Type("click InfoButton", "wait 1", "show"));
-		Assert.Equal("Freedom", Commands.Find("FreshName", TextWriter.Null).GetComponent<TMPro.TMP_Text>().text);
+		string info = Type("click InfoButton", "wait 1", "show");
+		Assert.DoesNotContain("CreativityName", info);
+		Assert.Contains("FreshName: \"Freedom\"", info);
 		Assert.True(DayTests.Until(() => SaveSystem.Data.currentDay == 10, 130f));
 		Assert.NotEqual(EPlayerAction.work, DayTests.Current.actionType);
 	}
@@ -143,6 +145,8 @@ public class WorldTests : GameTest
 		Write(Returning(1000, 0));
 		Start();
 		Assert.Matches(@"Character: .* playing Move_6", Type("wait 0.5", "show"));
+		// The photo, still dropping in when the save loads, blocks its own tile and not the one in front.
+		Assert.False(Scene.TilemapPathfinding.GetNodeAt(new Vector2Int(3, 15)).IsBlocked);
 		Assert.Equal(PositionOf("BoxSpot"), Scene.CharacterMovement.CurrentPath.Last().transform.position);
 		Assert.Contains("Box: sprite box", ShowWhen(@"Character: .* playing Move_9"));
 		ShowWhen(@"Character: .* playing Work_box");
@@ -168,11 +172,12 @@ public class WorldTests : GameTest
 	[Fact]
 	public void CheatKeysSavingLabelAndPathTester()
 	{
-		Scene.TilemapPathTester.enabled = true;
 		TileNode tile = Scene.TilemapPathfinding.GetNodeAt(new Vector2Int(0, 5));
-		Type("wait 1", $"click {tile.name}");
+		Assert.Contains($"{tile.name}: tile on path", Type("switch TilemapPathTester on", "wait 1", $"click {tile.name}", "show"));
 		Assert.Same(tile, Scene.CharacterMovement.CurrentPath.Last());
-		Assert.Equal(Color.green, tile.GetComponent<SpriteRenderer>().color);
+		TileNode wall = Scene.CharacterMovement.CurrentPath[^2];
+		Assert.Contains($"{wall.name}: tile blocked", Type($"rightclick {wall.name}", "show"));
+		Assert.DoesNotContain(wall, Scene.CharacterMovement.CurrentPath);
 
 		Type("key P");
 		float paused = Time.time;
@@ -231,7 +236,8 @@ public class WorldTests : GameTest
 		Assert.Equal(12, Scene.MiniatureSaveSystem.GetSavedMiniaturesCount());
 		Assert.Contains("Shelf_12: sprite", Type("show"));
 		Type("key Alpha0");
-		ShowWhen("KeepButton: \"Keep\"", 0.5f, 60);
+		// A figure that can't be kept is sold 5 s (0.5 s at 10x) after the panel shows.
+		ShowWhen("KeepButton: \"Keep\"", 0.1f, 300);
 		Type("click KeepButton");
 		Assert.False(Scene.MiniaturePaintSystem.IsContainsSameType(EMiniatureModelType.knight_Medieval1));
 		Assert.NotNull(Scene.MiniaturePaintSystem.CurrentReadyMiniature);
