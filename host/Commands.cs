@@ -78,17 +78,18 @@ public static class Commands
 		return found;
 	}
 
-	/// <summary>On screen and taking the pointer: no zero scale on it or a parent, no parent group faded out or letting rays through.</summary>
+	/// <summary>On screen and taking the pointer: it and each parent shown, no group letting rays through.</summary>
 	static bool Reachable(Transform t)
 	{
 		for (; t != null; t = t.parent)
-		{
-			CanvasGroup group = t.GetComponent<CanvasGroup>();
-			if (t.localScale.x == 0f || t.localScale.y == 0f || group != null && (group.alpha <= 0f || !group.blocksRaycasts))
+			if (!Shown(t) || t.GetComponent<CanvasGroup>()?.blocksRaycasts == false)
 				return false;
-		}
 		return true;
 	}
+
+	/// <summary>Not scaled to zero and not faded out by a CanvasGroup on it.</summary>
+	static bool Shown(Transform t) =>
+		t.localScale.x != 0f && t.localScale.y != 0f && !(t.GetComponent<CanvasGroup>()?.alpha <= 0f);
 
 	static void Hover(GameObject target)
 	{
@@ -145,10 +146,7 @@ public static class Commands
 
 	static void Show(GameObject go, int depth, TextWriter output)
 	{
-		if (!go.activeSelf || go.transform.localScale.x == 0f || go.transform.localScale.y == 0f)
-			return;
-		CanvasGroup group = go.GetComponent<CanvasGroup>();
-		if (group != null && group.alpha <= 0f)
+		if (!go.activeSelf || !Shown(go.transform))
 			return;
 		List<string> parts = new List<string>();
 		foreach (Component c in go.GetComponents<Component>())
@@ -195,8 +193,8 @@ public static class Commands
 			case MenuWindow window:
 				return "window open";
 			// While the path tester is on, the tiles it colours: blocked, on the drawn path, under the pointer.
-			case TileNode tile when Scene.TilemapPathTester.enabled && !tile.GetComponent<SpriteRenderer>().color.Equals(Color.white):
-				return tile.IsBlocked ? "tile blocked" : tile.GetComponent<SpriteRenderer>().color.Equals(Color.green) ? "tile on path" : "tile under pointer";
+			case TileNode tile when Scene.TilemapPathTester.enabled && tile.GetComponent<SpriteRenderer>().color is Color color && !color.Equals(Color.white):
+				return tile.IsBlocked ? "tile blocked" : color.Equals(Color.green) ? "tile on path" : "tile under pointer";
 		}
 		return null;
 	}
