@@ -65,7 +65,7 @@ public static partial class Scene
 	static readonly string[] CharacterStates =
 	{
 		"Idle_2*", "Idle_{d}*", "Move_{d}*", "Idle_think_{d}*", "Move_think_{d}*", "Idle_sad_{d}*", "Move_sad_{d}*", "Move_box_{d}*",
-		"Think_start_{d}=Think_start_1", "Think_stop_{d}=Think_start_1", "Sad_start_{d}=Sad_start_1", "Sad_stop_{d}=Sad_start_1",
+		"Think_start_{d}=Think_start_1", "Think_stop_{d}=Think_start_1", "Sad_start_{d}=Sad_start_1", "Sad_stop_{d}=Sad_stop_1",
 		"Work_box | 0:HideBox 0.9:ShowBox",
 		"Work_window_start | 0:HidePrimers 0.5:PlaySoundShakePaint", "Work_window_idle* | 0.5:PlaySoundSprayPaint", "Work_window_end | 0.9:ShowPrimers",
 		"Work_table_place_mini_on_table", "Work_table_sit=Work_table_sit_down | 0:HideTable", "Work_table_take_brush | 0.5:PlaySoundDrippingBrush",

@@ -35,6 +35,7 @@ public class AlarmController : MonoBehaviour, ILoad
     {
         FurnitureManager.Instance.OnAddCurrentItem -= ActivateAlarmAtFirstTime;
         TableButtonWork.Instance.OnClicked -= TryStartWork;
+        Abort();
     }
 
     /// <summary>

@@ -145,7 +145,7 @@ public class AnimationMixer : MonoBehaviour
         
         if (_currentAnimation.IsLimitReached())
         {
-            _currentAnimation.ResetLimit();
+            ResetAll();
             StarNextAnimation();
             return;
         }
@@ -157,9 +157,6 @@ public class AnimationMixer : MonoBehaviour
     
     public void PlayIdleAnimation()
     {
-        // Every clip's counter is reset first, so within one call the current clip always counts
-        // as under its limit.
-        ResetAll();
         PlayNextIdle();
     }
 }

@@ -10,12 +10,12 @@ public class AnimationTimingData : ScriptableObject
     public List<AnimationEntry> entries = new();
     public List<AnimationEntry> catEntries = new();
     /// <summary>
-    /// Find returns null when no entry matches, so an unknown name throws on the field access.
+    /// An unknown name has no entry and gives 0, so the caller's wait ends at once.
     /// </summary>
     public float GetDuration(string animationName)
     {
         var result = entries.Find(x=> x.animationName == animationName);
-        return result.effectiveDuration;
+        return result?.effectiveDuration ?? 0f;
     }
     
     /// <summary>
@@ -24,6 +24,6 @@ public class AnimationTimingData : ScriptableObject
     public float GetCatDuration(string animationName)
     {
         var result = catEntries.Find(x=> x.animationName == animationName);
-        return result.effectiveDuration;
+        return result?.effectiveDuration ?? 0f;
     }
 }

@@ -169,6 +169,7 @@ public class AnimatorController : MonoBehaviour
     //Think&sad
     private static readonly string _anyThinkStart = "Think_start_1";
     private static readonly string _sadStart = "Sad_start_1";
+    private static readonly string _sadStop = "Sad_stop_1";
 
     //Sleep during burnout
     private static readonly string _sofaSleepWakeUpDuringBurnout = "Burnout_sleep_sofa_end";
@@ -308,8 +309,7 @@ public class AnimatorController : MonoBehaviour
         
         AnyActionSystem.SetSuitcaseDuration(AnimationsData.GetDuration(_suitcaseDuration));
         BurnOutSystemInstance.SetStartSadDuration(AnimationsData.GetDuration(_sadStart));
-        // The stop-sad duration is read from the same timing key as the start.
-        BurnOutSystemInstance.SetStopSadDuration(AnimationsData.GetDuration(_sadStart));
+        BurnOutSystemInstance.SetStopSadDuration(AnimationsData.GetDuration(_sadStop));
 
         SleepActionSystem.SetSofaSleepWakeUpDuringBurnOutDuration(
             AnimationsData.GetDuration(_sofaSleepWakeUpDuringBurnout));
@@ -679,14 +679,11 @@ public class AnimatorController : MonoBehaviour
         OnStopSleep?.Invoke();
     }
     
-    /// <summary>
-    /// Raises OnStartSleep, the same event PlaySleepStart uses.
-    /// </summary>
     private void PlaySleepEndWithDepression()
     {
         _canMove = false;
         SleepAnimationMixer.Instance.PlaySleepEndWithDepression(0);
-        OnStartSleep?.Invoke();
+        OnStopSleep?.Invoke();
     }
     
     private void PlayEndSleepWithDepressionWhileChangeItem()

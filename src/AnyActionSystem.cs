@@ -418,7 +418,6 @@ public class AnyActionSystem : ActionSystem, IActionExecutable, ILoad, ISave
         float actionNeedTime = GetTimeForActionIfIsOverLimit();
 
         await WaitWithTimerAsyncWithInterrupt(actionNeedTime);
-        IsFinishedSuitcase = true;
         if (IsInterrupted) return;
 
         IsSmoking = false;

@@ -254,5 +254,10 @@ public class BaseInfoFreshSliderController : BaseInfoSliderController {
         if (IsBurnout) {
             _name.text     = LocalizationManager.Localize(_burnoutName);   
         }
+
+        // StartFreedom clears the fresh and lazy looks and may leave IsBurnout set.
+        if (FinalSystem.Instance.IsFinalSecondPartCompleted && !IsDefaultFresh && !IsLazy) {
+            _name.text     = LocalizationManager.Localize(_freedomName);
+        }
     }
 }

@@ -24,7 +24,8 @@ public class BlockingObjectByCorners : MonoBehaviour
         {
             foreach (Transform corner in _corners)
             {
-                corner.GetComponent<SpriteRenderer>().enabled = false;
+                if (corner != null)
+                    corner.GetComponent<SpriteRenderer>().enabled = false;
             }
         }
     }
@@ -43,9 +44,9 @@ public class BlockingObjectByCorners : MonoBehaviour
         if(TilemapPathfinding.Instance == null) 
             return;
 
-        // The list is cleared before the corner check, so with too few corners nothing is
-        // recorded.
-        _blockedNodes.Clear();
+        // The tiles blocked by an earlier Place are freed before the corner check, so with too
+        // few corners nothing stays blocked.
+        Remove();
 
         if (_corners == null || _corners.Count < 3)
         {

@@ -97,11 +97,11 @@ public class BurnOutSystem : MonoBehaviour, ISave, ILoad
             _cancellationTokenWaitTillPaint = new CancellationTokenSource();
             try
             {
-                // If cancelled on destroy the exception is swallowed and the burnout still starts
-                // below.
+                // If cancelled on destroy the burnout does not start.
                 await UniTask.WaitUntil(() =>
                    ActionControllerInstance.WorkActionSystem.IsPaintingRightNow, PlayerLoopTiming.Update, _cancellationTokenWaitTillPaint.Token);
             }
+            catch (OperationCanceledException) { return; }
             catch (Exception) { }
             finally
             {
@@ -151,8 +151,10 @@ public class BurnOutSystem : MonoBehaviour, ISave, ILoad
             finally
             {
                 _cancellationTokenRandomMoveDelay?.Dispose();
+                _cancellationTokenRandomMoveDelay = null;
                 _cancellationTokenRandomMove?.Cancel();
                 _cancellationTokenRandomMove?.Dispose();
+                _cancellationTokenRandomMove = null;
             }
 
             if (_isInterrupted == true) break;
@@ -194,6 +196,7 @@ public class BurnOutSystem : MonoBehaviour, ISave, ILoad
             finally
             {
                 _cancellationTokenDepression?.Dispose();
+                _cancellationTokenDepression = null;
                 // Runs even when the low-mood phase is cancelled, so it is always closed before
                 // the next check.
                 await ActionControllerInstance.SleepActionSystem.EndDepression();
@@ -239,9 +242,12 @@ public class BurnOutSystem : MonoBehaviour, ISave, ILoad
     /// </summary>
     private async void StartTimer()
     {
+        _cancellationTokenAllTime = new CancellationTokenSource();
         while (_time >= 0)
         {
-            await UniTask.Delay(1000);
+            // Cancelled on destroy, which ends the timer without aborting the sequence.
+            try { await UniTask.Delay(1000, false, PlayerLoopTiming.Update, _cancellationTokenAllTime.Token); }
+            catch (OperationCanceledException) { return; }
             _time--;
             OnBurnoutTimeChanged?.Invoke(_time);
         }

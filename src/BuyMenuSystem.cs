@@ -199,6 +199,8 @@ public class BuyMenuSystem : UiIniter
     /// </summary>
     private void UpdateBuyButtonHandler(int money)
     {
+        if (_currentShownItem == null) return;
+
         UpdateBuyButton();
     }
 

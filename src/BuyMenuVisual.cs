@@ -194,7 +194,7 @@ public class BuyMenuVisual : UiIniter
 
     private void HidePreview(System.Action onComplete)
     {
-        _previewTransform.DOAnchorPos(_previewTransform.anchoredPosition, _animationDuration)
+        _previewTransform.DOAnchorPos(_previewHiddenPosition.anchoredPosition, _animationDuration)
             .OnComplete(() => onComplete?.Invoke());
     }
 

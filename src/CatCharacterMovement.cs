@@ -89,6 +89,7 @@ public class CatCharacterMovement : MonoBehaviour
         if (startNode == null || destinationNode == null)
         {
             Debug.LogError("Failed to determine start or destination grid cell for pathfinding");
+            _isMoving = false;
             return;
         }
 
@@ -102,6 +103,7 @@ public class CatCharacterMovement : MonoBehaviour
             if (freeTile == null)
             {
                 Debug.LogError("No free tile found near destination. Aborting.");
+                _isMoving = false;
                 return;
             }
 
@@ -198,6 +200,7 @@ public class CatCharacterMovement : MonoBehaviour
         if (startNode == null || destinationNode == null)
         {
             Debug.LogWarning("Failed to determine start or destination grid cell for recalculating path");
+            _isMoving = false;
             return;
         }
 

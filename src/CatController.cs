@@ -86,8 +86,8 @@ public class CatController : MonoBehaviour
 
     private void TableSitDownHandler()
     {
-        // While the cat object is inactive, table sit-downs are ignored.
-        if (!_cat.activeSelf) return;
+        // While the cat object is inactive or already walking, table sit-downs are ignored.
+        if (!_cat.activeSelf || IsInProgress) return;
 
         // Four gates must all hold: an active sequence, at least _remainWorkTime elapsed in it,
         // freshness of at least _remainFresh, and enough paint time left.
@@ -139,7 +139,7 @@ public class CatController : MonoBehaviour
     /// </summary>
     private async void OnSleepWakeUpDuringBurnOutHandler()
     {
-        if (!_cat.activeSelf) return;
+        if (!_cat.activeSelf || IsInProgress) return;
 
         await MoveDepressionPath();
         MoveBackFromDepression();
@@ -151,6 +151,7 @@ public class CatController : MonoBehaviour
     /// </summary>
     private async UniTask MoveDefaultPath()
     {
+        IsInProgress = true;
         OnSleepEnd?.Invoke();
 
         await UniTask.WaitForSeconds(_sleepEndDuration);
@@ -208,6 +209,7 @@ public class CatController : MonoBehaviour
         await UniTask.WaitForSeconds(_sleepStartDuration);
 
         OnSleepIdle?.Invoke();
+        IsInProgress = false;
     }
 
     private async UniTask MoveGreenPath()
@@ -245,6 +247,7 @@ public class CatController : MonoBehaviour
         await UniTask.WaitForSeconds(_sleepStartDuration);
 
         OnSleepIdle?.Invoke();
+        IsInProgress = false;
     }
 
     /// <summary>
@@ -253,6 +256,7 @@ public class CatController : MonoBehaviour
     /// </summary>
     private async UniTask MoveDepressionPath()
     {
+        IsInProgress = true;
         OnSleepEnd?.Invoke();
 
         await UniTask.WaitForSeconds(_sleepEndDuration);
@@ -290,6 +294,7 @@ public class CatController : MonoBehaviour
         await UniTask.WaitForSeconds(_sleepStartDuration);
 
         OnSleepIdle?.Invoke();
+        IsInProgress = false;
     }
 
     #endregion

@@ -89,6 +89,7 @@ public class CharacterMovement : MonoBehaviour
         if (startNode == null || destinationNode == null)
         {
             Debug.LogError("Failed to determine start or destination grid cell for pathfinding");
+            _isMoving = false;
             return;
         }
 
@@ -102,6 +103,7 @@ public class CharacterMovement : MonoBehaviour
             if (freeTile == null)
             {
                 Debug.LogError("No free tile found near destination. Aborting.");
+                _isMoving = false;
                 return;
             }
 
@@ -197,6 +199,7 @@ public class CharacterMovement : MonoBehaviour
         if (startNode == null || destinationNode == null)
         {
             Debug.LogWarning("Failed to determine start or destination grid cell for recalculating path");
+            _isMoving = false;
             return;
         }
 

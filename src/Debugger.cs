@@ -61,6 +61,9 @@ public class Debugger : MonoBehaviour
 
     private void Instance_OnSave()
     {
+        // A save within two seconds of the last one restarts the label's pulse and its timer.
+        _savingTween?.Kill();
+        CancelInvoke(nameof(HideSaving));
         _saving.gameObject.SetActive(true);
         _saving.transform.localScale = Vector3.one;
         // The label pulses between 1 and 1.1 every half second, endlessly, until HideSaving kills

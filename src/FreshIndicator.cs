@@ -56,17 +56,17 @@ public class FreshIndicator : MonoBehaviour
 
         Sprite sprite = condition.sprite;
 
+        // Finishing the old tweens first runs their completion, so _current holds the last sprite
+        // before it is compared and the new fade starts.
+        _currentFadeTween?.Kill(true);
+        _nextFadeTween?.Kill(true);
+
         // Range is updated even when the sprite is unchanged, so later values are compared against
         // the new range.
         if (sprite == null || _current.sprite == sprite)
         {
             return;
         }
-
-        // Finishing the old tweens first runs their completion, so _current holds the last sprite
-        // before the new fade starts.
-        _currentFadeTween?.Kill(true);
-        _nextFadeTween?.Kill(true);
 
         _next.sprite = sprite;
         _next.color = WhiteZeroAlpha;

@@ -76,20 +76,19 @@ public class MiniatureButtonCreativityTooltip : MonoBehaviour, IPointerEnterHand
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        if (_miniatureButtonUi.IsOpend())
+        // A button that opened while hovered still hides its tooltip, and keeps its lock hidden.
+        if (_miniatureButtonUi.IsOpend() && !_tooltip.gameObject.activeSelf)
         {
             return;
         }
         
-        // If the button opened while hovered, the early return above skips this, leaving the
-        // tooltip visible and the lock hidden.
         _currentTween?.Kill();
         _currentTween = _tooltip.DOScale(_startScale, _shrinkDuration)
             .SetEase(_shrinkEase)
             .OnComplete(() =>
             {
                 _tooltip.gameObject.SetActive(false);
-                _lock.gameObject.SetActive(true);
+                _lock.gameObject.SetActive(!_miniatureButtonUi.IsOpend());
             });
     }
 

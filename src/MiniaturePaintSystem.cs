@@ -101,12 +101,13 @@ public class MiniaturePaintSystem : MonoBehaviour, ISave, ILoad
     }
     
     /// <summary>
-    /// Fire-and-forget. Nothing cancels the wait, so the auto action still runs even if the player
-    /// already sold or saved the figure; the null checks in SellMiniature and SaveKevil make that
-    /// late call a no-op.
+    /// Fire-and-forget. Nothing cancels the wait, so the auto action runs only if the same figure
+    /// is still the ready one; a figure the player already sold or saved, or one finished since,
+    /// is left alone.
     /// </summary>
     private async void SellMiniatureWithTimer(bool isAlreadyInCollection)
     {
+        PaintingMiniature readyMiniature = CurrentReadyMiniature;
         // The kevil figure is never auto-sold; when its timer expires it is kept instead.
         if (CurrentReadyMiniature != null && CurrentReadyMiniature.MiniatureModelType == EMiniatureModelType.kevil)
         {
@@ -114,6 +115,7 @@ public class MiniaturePaintSystem : MonoBehaviour, ISave, ILoad
             OnKevilReadyToSave?.Invoke();
             OnMiniatureReadyToSellOrSave?.Invoke(sellTime, false);
             await WaitForSecondsAsync(sellTime);
+            if (CurrentReadyMiniature != readyMiniature) return;
             SaveKevil();
             OnKevilAutoSave?.Invoke();
         }
@@ -127,6 +129,7 @@ public class MiniaturePaintSystem : MonoBehaviour, ISave, ILoad
                 : GameItemsDatabase.Instance.GetMiniaturesData().autoSellTime;
             OnMiniatureReadyToSellOrSave?.Invoke(sellTime, isAlreadyInCollection);
             await WaitForSecondsAsync(sellTime);
+            if (CurrentReadyMiniature != readyMiniature) return;
             SellMiniature(true, isAlreadyInCollection);
         }
     }

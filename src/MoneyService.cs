@@ -15,8 +15,6 @@ public class MoneyService : MonoBehaviour, ISave, ILoad
     [SerializeField] private DigitsVisual _digitsVisual;
     public int CurrentMoney {get; private set;}
 
-    private bool _isAddMoneyBlocked = false;
-
     public event Action<int> OnMoneyChanged;
 
     private void Awake()
@@ -47,23 +45,11 @@ public class MoneyService : MonoBehaviour, ISave, ILoad
     }
     public void AddMoney(int value)
     {
-       // After any add, further adds in the next second are dropped, not queued. For example, two
-       // sales 0.5 s apart credit only the first. An add of 0 also starts the block.
-       if(_isAddMoneyBlocked) return;
-       
        CurrentMoney += value;
 
         OnMoneyChanged?.Invoke(CurrentMoney);
         // The event always fires, but the counter display updates only for non-zero changes.
         if(value != 0) _digitsVisual.Show(CurrentMoney);
-
-        _isAddMoneyBlocked = true;
-        Invoke(nameof(UnblockAddMoney), 1);
-    }
-
-    private void UnblockAddMoney()
-    {
-        _isAddMoneyBlocked = false;
     }
 
     private void RemoveMoney(int value)

@@ -88,6 +88,8 @@ public class NewGroupOpenNotifier : MonoBehaviour, ISave, ILoad
     private void StartIdleAnimation()
     {
         // Yoyo between scale 1 and idleMaxScale; with the defaults it pulses 1 to 1.1 every 0.6 s.
+        // A second show replaces the loop its first one started.
+        _idleTween?.Kill();
         _idleTween = _notifier.transform
             .DOScale(idleMaxScale, 0.6f)
             .SetLoops(-1, LoopType.Yoyo)

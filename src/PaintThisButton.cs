@@ -39,6 +39,7 @@ public class PaintThisButton : MonoBehaviour
     private void OnDestroy()
     {
         _button.onClick.RemoveListener(ClickHandle);
+        _buttonSFX.release();
     }
 
     private void ClickHandle()

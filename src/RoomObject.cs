@@ -59,8 +59,9 @@ public class RoomObject : MonoBehaviour
         if (_blockingObjectByCorners != null)
         {
             _blockingObjectByCorners.Remove();
-            IsPlaced = false;
         }
+
+        IsPlaced = false;
 
         // Deactivating the object runs OnDisable, which hides the action place.
         gameObject.SetActive(false);

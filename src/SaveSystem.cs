@@ -103,8 +103,8 @@ public class SaveSystem : MonoBehaviour {
 
         FinalSystem.Instance.Save();
 
-        // Each file is written with WriteAllText, so an exception here stops the remaining copies
-        // from being written.
+        // A copy that cannot be written is logged and skipped, so the other copies are still
+        // written.
         SaveToJson(Data,   v1LocalPath);
         SaveToJson(Data,   v1CloudPath);
         SaveToJson(DataV2, v2LocalPath);
@@ -164,9 +164,9 @@ public class SaveSystem : MonoBehaviour {
         var cloudDataV2 = LoadFromJson<SaveDataV2>(v2CloudPath);
         DataV2 = MergeOrFallback(localDataV2, cloudDataV2);
 
-        // ApplyLoadedData runs when at least one version loaded, so it may run while Data or
-        // DataV2 is still null.
-        if (Data == null && DataV2 == null) {
+        // Without the v1 data there is nothing to apply; a missing DataV2 is read as an older
+        // save.
+        if (Data == null) {
             Debug.Log("No save files found.");
             return;
         }
@@ -205,7 +205,12 @@ public class SaveSystem : MonoBehaviour {
         // The XOR runs per UTF-16 char with the key repeating every key.Length chars, then Base64
         // wraps the UTF-8 bytes of the result.
         var encrypted = EncryptXOR(json, xorKey);
-        File.WriteAllText(path, encrypted);
+        try {
+            File.WriteAllText(path, encrypted);
+        }
+        catch (Exception e) {
+            Debug.LogError($"[SaveSystem] Failed to save: {path} : {e.Message}");
+        }
     }
 
     private T LoadFromJson<T>(string path) where T : class {

@@ -178,6 +178,9 @@ public class SellSaveMiniatureController : MonoBehaviour
 
         StartTimer(timer);
 
+        // Shown again after a kevil model hid it.
+        _sellButton.gameObject.SetActive(true);
+
         _panel.rectTransform.localScale = Vector3.zero;
 
         _panel.rectTransform.DOScale(_originalPanelScale, _showAnimationDuartion)

@@ -252,7 +252,7 @@ public class SleepActionSystem : ActionSystem, IActionExecutable
 
 
         }
-        catch (Exception)
+        catch (OperationCanceledException)
         {
             Debug.Log("Close the game");
         }
@@ -274,7 +274,7 @@ public class SleepActionSystem : ActionSystem, IActionExecutable
             await EndDepression();
             Debugger.Instance.SetCurrentAction("Do nothing");
         }
-        catch (Exception)
+        catch (OperationCanceledException)
         {
             return;
         }

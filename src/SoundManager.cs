@@ -315,6 +315,13 @@ public class SoundManager : MonoBehaviour
 
         _buyUpgradeButton.OnPointerEnterSound -= HoverOverButtonChanged;
         _buyUpgradeButton.OnClicked -= ClickedOnButton;
+
+        foreach (var instance in new[] { _mainMusicPlaylist, _movement, _tvLoopAnimation, _sleepAnim, _eatingChips, _smoking,
+                     _drinkingCofee, _reading, _pushup, _thinking, _warmUp, _plant })
+        {
+            instance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+            instance.release();
+        }
     }
 
     void ClickedOnButton()

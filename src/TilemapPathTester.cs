@@ -43,6 +43,8 @@ public class TilemapPathTester : MonoBehaviour
                 // Right click toggles the obstacle and asks the walker to reroute around it.
                 clickedNode.IsBlocked = !clickedNode.IsBlocked;
                 CharacterMovement.Instance.RecalculatePath();
+                ResetPath();
+                DrawPath(_characterMovement.CurrentPath);
             }
         }
     }
@@ -116,11 +118,13 @@ public class TilemapPathTester : MonoBehaviour
     
     private void ResetHover()
     {
-        // Tiles on the drawn path keep their path colour when the cursor leaves them.
-        if (_hoveredNode != null && !_hoveredNode.IsBlocked && 
-            !_highlightedPath.Contains(_hoveredNode))
+        // Tiles on the drawn path get their path colour back when the cursor leaves them.
+        if (_hoveredNode != null && !_hoveredNode.IsBlocked)
         {
-            _hoveredNode.ResetToDefault();
+            if (_highlightedPath.Contains(_hoveredNode))
+                _hoveredNode.SetAsPath();
+            else
+                _hoveredNode.ResetToDefault();
         }
     }
 }

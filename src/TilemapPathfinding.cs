@@ -136,11 +136,12 @@ public class TilemapPathfinding : MonoBehaviour
         List<TileNode> openSet = new List<TileNode> { startNode };
         HashSet<TileNode> closedSet = new();
 
-        // Costs live on the shared TileNode objects, so they are reset before every search; parent
-        // links are left stale and overwritten only when a shorter cost is found.
+        // Costs and parent links live on the shared TileNode objects, so they are reset before
+        // every search.
         foreach (var node in _tileNodes)
         {
             node.gCost = int.MaxValue;
+            node.parent = null;
         }
 
         startNode.gCost = 0;

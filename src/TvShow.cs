@@ -34,6 +34,12 @@ public class TvShow : MonoBehaviour
         _tvLoopAnimation = RuntimeManager.CreateInstance("event:/An_Tv");
     }
 
+    private void OnDestroy()
+    {
+        _tvLoopAnimation.stop(STOP_MODE.IMMEDIATE);
+        _tvLoopAnimation.release();
+    }
+
     private void Update()
     {
         // Pushed every frame; until a mode is set the label is empty.

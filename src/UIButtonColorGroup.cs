@@ -21,6 +21,8 @@ public class UIButtonColorGroup : MonoBehaviour, IPointerEnterHandler, IPointerE
     [SerializeField] private Color pressedColor = new Color(1f, 0.8f, 0.4f);
     [SerializeField] private float fadeDuration = 0.1f;
 
+    private bool _isPointerOver;
+
     private void SetColor(Color color)
     {
         foreach (var graphic in graphicsToTint)
@@ -32,6 +34,7 @@ public class UIButtonColorGroup : MonoBehaviour, IPointerEnterHandler, IPointerE
 
     public void OnPointerEnter(PointerEventData eventData)
     {
+        _isPointerOver = true;
         if (_button.interactable == true)
         {
             SetColor(highlightedColor);
@@ -44,6 +47,7 @@ public class UIButtonColorGroup : MonoBehaviour, IPointerEnterHandler, IPointerE
 
     public void OnPointerExit(PointerEventData eventData)
     {
+        _isPointerOver = false;
         SetColor(normalColor);
     }
 
@@ -58,6 +62,9 @@ public class UIButtonColorGroup : MonoBehaviour, IPointerEnterHandler, IPointerE
 
     public void OnPointerUp(PointerEventData eventData)
     {
+        // Released outside the button, the normal colour set on exit stays.
+        if (!_isPointerOver) return;
+
         if (_button.interactable == true)
         {
             SetColor(highlightedColor);

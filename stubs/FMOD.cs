@@ -31,6 +31,7 @@ namespace FMOD.Studio
 	{
 		public string path;
 		public bool playing;
+		public bool released;
 		public Dictionary<string, string> parameters = new Dictionary<string, string>();
 	}
 
@@ -41,7 +42,7 @@ namespace FMOD.Studio
 
 		public void start()
 		{
-			if (state == null)
+			if (state == null || state.released)
 				return;
 			state.playing = true;
 			var labels = "";
@@ -56,6 +57,13 @@ namespace FMOD.Studio
 				return;
 			state.playing = false;
 			FMODUnity.RuntimeManager.Print("stop", state.path, "");
+		}
+
+		// Frees the instance once it has stopped; the handle then does nothing.
+		public void release()
+		{
+			if (state != null)
+				state.released = true;
 		}
 
 		public void setParameterByNameWithLabel(string name, string label)

@@ -439,6 +439,7 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) => GameLoop.StopAll(this, routine);
 		public void StopAllCoroutines() => GameLoop.StopAll(this, null);
 		public void Invoke(string methodName, float time) => GameLoop.timers.Add((this, methodName, Time.t + time));
+		public void CancelInvoke(string methodName) => GameLoop.timers.RemoveAll(x => x.o == this && x.m == methodName);
 	}
 
 	public class Transform : Component, IEnumerable

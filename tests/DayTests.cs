@@ -98,6 +98,14 @@ public class DayTests : GameTest
 		Assert.True(percents.Last() >= 99f);
 		Assert.Equal(1, Scene.MiniaturePaintSystem.PaintedMiniaturesCounter);
 		Assert.True(Scene.FreshSystem.FreshValue < fresh - 5f);
+
+		// The table's idle clip repeats up to its limit, then another one plays.
+		string[] idles = Enumerable.Range(0, 4).Select(_ =>
+		{
+			AnimationMixer.Instance.PlayIdleAnimation();
+			return Playing(Type("show"), "Character");
+		}).ToArray();
+		Assert.True(idles.Distinct().Count() > 1, string.Join(" ", idles));
 	}
 
 	[Fact]
@@ -270,6 +278,26 @@ public class DayRuleTests : GameTest
 			Assert.Equal(day, Scene.GameTimeSystem.GetCurrentDay);
 			Assert.Equal(day == 1 ? EPlayerAction.watchTv : EPlayerAction.work, DayTests.Current.actionType);
 		}
+
+		// Good v2 copies beside unreadable v1 copies: nothing to restore, a new game.
+		foreach (string folder in new[] { "data", "persistent" })
+			File.Copy(Path.Combine(days["3"], "miniSave_v2.json"), Saves(folder)[1], true);
+		Start();
+		Type("wait 0.1");
+		Assert.Equal(1, Scene.GameTimeSystem.GetCurrentDay);
+		Assert.Equal(EPlayerAction.watchTv, DayTests.Current.actionType);
+	}
+
+	[Fact]
+	public void ACopyThatCannotBeWrittenLeavesTheOtherCopiesSaved()
+	{
+		Directory.CreateDirectory(Saves("data")[0]);
+		Type("key Alpha0");
+		Assert.True(DayTests.Until(() => File.Exists(Saves("persistent")[1]), 130f));
+		Assert.True(File.Exists(Saves("persistent")[0]));
+		Start();
+		Type("wait 0.1");
+		Assert.Equal(2, Scene.GameTimeSystem.GetCurrentDay);
 	}
 
 	/// <summary>Below the limit by more than the 0.01 tolerance the day has no work and TV takes its place; within it, work by the formula.</summary>

@@ -137,6 +137,10 @@ public class WorldTests : GameTest
 		ShowWhen(@"Character: .* playing Burnout_sleep_sofa_end", 0.2f, 150);
 		Vector3 red = PositionOf("CatSecondRedPoint");
 		ShowWhen(Regex.Escape($"Cat: sprite cat, at ({red.x:0.##}, {red.y:0.##}) playing Sleep_idle"), 0.2f, 150);
+
+		// The cat halves the burnout, whose timer then runs out in the low mood after that wake-up: the low mood ends there.
+		Assert.True(DayTests.Until(() => Scene.BurnOutSystem.IsReadyToEnd, 30f));
+		Assert.True(DayTests.Until(() => !Scene.FreshSystem.IsBurnOut, 1f));
 	}
 
 	[Fact]
