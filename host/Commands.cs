@@ -102,9 +102,13 @@ public static class Commands
 		Hovered = target;
 		// The desktop window's resizable edge is the scene's WindowEdge.
 		DesktopWindow.PointerOverResizable = target != null && target.name == "WindowEdge";
-		if (target != null)
-			foreach (IPointerEnterHandler handler in target.GetComponents<IPointerEnterHandler>())
-				handler.OnPointerEnter(data);
+		if (target == null)
+			return;
+		// The pointer is on the object: UI positions are screen pixels, world ones go through the camera.
+		Input.mousePosition = target.transform is RectTransform || Camera.main == null
+			? target.transform.position : Camera.main.WorldToScreenPoint(target.transform.position);
+		foreach (IPointerEnterHandler handler in target.GetComponents<IPointerEnterHandler>())
+			handler.OnPointerEnter(data);
 	}
 
 	static void Click(string name, int button, TextWriter output)
@@ -127,9 +131,6 @@ public static class Commands
 			if (target.transform.IsChildOf(Scene.World.transform))
 				DesktopWindow.ClickRoom();
 		}
-		// The pointer is on the object: UI positions are screen pixels, world ones go through the camera.
-		Input.mousePosition = target.transform is RectTransform || Camera.main == null
-			? target.transform.position : Camera.main.WorldToScreenPoint(target.transform.position);
 		Input.PressMouse(button);
 		GameLoop.Frame();
 	}
