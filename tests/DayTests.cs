@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The day's jobs 1-8: start, schedule, work, forced work, finished miniature, TV, free time, sleep and save.</summary>
+/// <summary>The day: start, schedule, work, forced work, finished miniature, TV, free time, sleep and save.</summary>
 public class DayTests : GameTest
 {
 	/// <summary>Runs game time in steps of 0.1 s of the loop (one game second at 10x) until the condition holds.</summary>
@@ -244,7 +244,7 @@ public class DayTests : GameTest
 	}
 }
 
-/// <summary>The rules jobs 1-8 rest on: which save copy loads, and the day's split when freshness is low.</summary>
+/// <summary>The rules the day rests on: which save copy loads, and the day's split when freshness is low.</summary>
 public class DayRuleTests : GameTest
 {
 	string[] Saves(string folder) => new[] { "miniSave.json", "miniSave_v2.json" }.Select(name => Path.Combine(Data, folder, name)).ToArray();

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using Xunit;
 
-/// <summary>Jobs 9 to 16: freshness and mood, alarm clock, clock and day/night, market, miniatures, info, sound, language.</summary>
+/// <summary>Freshness and mood, alarm clock, clock and day/night, market, miniatures, info, sound, language.</summary>
 public class ShopAndSettingsTests : GameTest
 {
 	internal static T Get<T>(string name) => Commands.Find(name, TextWriter.Null).GetComponent<T>();
@@ -236,7 +236,7 @@ public class ShopAndSettingsTests : GameTest
 	}
 }
 
-/// <summary>The rules jobs 9 to 16 rest on: item formulas, float comparison, freshness bounds and burnout, buying without money.</summary>
+/// <summary>The rules the shop and settings rest on: item formulas, float comparison, freshness bounds and burnout, buying without money.</summary>
 public class ShopAndSettingsRuleTests : GameTest
 {
 	[Theory]

@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 17-22 (on top and quit, achievements, finale, cat, movement and animation, debug) and the rules they rest on.</summary>
+/// <summary>On top and quit, achievements, finale, cat, movement and animation, debug, and the rules they rest on.</summary>
 public class WorldTests : GameTest
 {
 	static readonly string[] BuyCat = { "wait 1", "click MarketButton", "click Category_pets", "wait 1", "click BuyButton", "click MarketClose" };
