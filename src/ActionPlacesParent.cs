@@ -14,11 +14,11 @@ public class ActionPlacesParent : MonoBehaviour
 	/// </summary>
 	public ActionPlace GetActiveActionPlace()
 	{
-		foreach (var VARIABLE in _places)
+		foreach (var place in _places)
 		{
-			if (VARIABLE.gameObject.activeSelf)
+			if (place.gameObject.activeSelf)
 			{
-				return VARIABLE;
+				return place;
 			}
 		}
 		return _empty;

@@ -567,14 +567,14 @@ public class AnyActionSystem : ActionSystem, IActionExecutable, ILoad, ISave
     {
         IsEndingAnimation = true;
 
-        var actionSequenceTime = ActionSequenceController.Instance.CurrentActionSequence;
-        var nextActionSequenceTime = ActionSequenceController.Instance.NextActionSequence;
+        var currentSequence = ActionSequenceController.Instance.CurrentActionSequence;
+        var nextSequence = ActionSequenceController.Instance.NextActionSequence;
 
         // When the next sequence continues thinking, no stop event is raised. The method falls
         // through and only waits EndAnimationTime.
-        if (actionSequenceTime?.actionType == EPlayerAction.any
-            && nextActionSequenceTime is { actionType: EPlayerAction.any }
-            && nextActionSequenceTime?.time <= GameItemsDatabase.Instance.GetActionFreshConfig().TimeLimitForThink)
+        if (currentSequence?.actionType == EPlayerAction.any
+            && nextSequence is { actionType: EPlayerAction.any }
+            && nextSequence?.time <= GameItemsDatabase.Instance.GetActionFreshConfig().TimeLimitForThink)
         {
         }
         else if (IsThinking)

@@ -175,11 +175,11 @@ public class BaseInfoFreshSliderController : BaseInfoSliderController {
     /// </summary>
     private IEnumerator FreshIncrease(float time, float endValue) {
         int currentFresh = 0;
-        var speed        = time / endValue;
+        var stepInterval = time / endValue;
         var endValueInt  = (int)endValue;
 
         while (currentFresh < endValueInt) {
-            yield return new WaitForSeconds(speed);
+            yield return new WaitForSeconds(stepInterval);
             base.SetValue(++currentFresh);
         }
 

@@ -157,11 +157,11 @@ public class BuyMenuSystem : UiIniter
     private void UpdateArrowsVisibility(UpgradeView upgradeView)
     {
         // Arrows are hidden at the ends; with a single item both are hidden.
-        bool isShowRight = _currentAvailableItemsForPurchase.Last() == upgradeView;
-        bool isShowLeft = _currentAvailableItemsForPurchase.First() == upgradeView;
+        bool isLast = _currentAvailableItemsForPurchase.Last() == upgradeView;
+        bool isFirst = _currentAvailableItemsForPurchase.First() == upgradeView;
 
-        _buyMenuVisual.ShowLeftArrow(!isShowLeft);
-        _buyMenuVisual.ShowRightArrow(!isShowRight);
+        _buyMenuVisual.ShowLeftArrow(!isFirst);
+        _buyMenuVisual.ShowRightArrow(!isLast);
     }
 
     private void UpdatePrice()

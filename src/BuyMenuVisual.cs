@@ -138,9 +138,9 @@ public class BuyMenuVisual : UiIniter
         {
             // The price starts fully transparent and only ShowPrice fades it in. A missing price
             // label is skipped everywhere.
-            Color _priceColor = _price.color;
-            _priceColor.a = 0.0f;
-            _price.color = _priceColor;
+            Color priceColor = _price.color;
+            priceColor.a = 0.0f;
+            _price.color = priceColor;
         }
     }
 

@@ -274,8 +274,7 @@ public class DayNightSystem : MonoBehaviour
         float startTime = timeConfig.StartNightHour * 60f + timeConfig.StartNightMinutes;
         float endTime = 20.5f * 60;
         float timeDifference = endTime - startTime;
-        // Despite the name this is real seconds per game minute, the reciprocal of the clock rate.
-        float gameMinutesPerSecond = 1 / GameTimeSystem.Instance.GameMinutesPerRealSecond;
-        return timeDifference * gameMinutesPerSecond;
+        float realSecondsPerGameMinute = 1 / GameTimeSystem.Instance.GameMinutesPerRealSecond;
+        return timeDifference * realSecondsPerGameMinute;
     }
 }

@@ -59,7 +59,7 @@ public class DigitsVisual : MonoBehaviour
                 var newDigit = newDigits[i];
                 // -1 marks a slot that had no digit before, so the comparison below is skipped for
                 // it.
-                var digit = i < oldDigits.Length ? oldDigits[i] : -1;
+                var oldDigit = i < oldDigits.Length ? oldDigits[i] : -1;
 
                 if (i >= oldDigits.Length)
                 {
@@ -71,7 +71,7 @@ public class DigitsVisual : MonoBehaviour
                 {
                     // Digits are compared by slot index, not by place value, so 9 to 10 compares 9
                     // with 1 in the first slot.
-                    startY = newDigit > digit ? digitOffset : -digitOffset;
+                    startY = newDigit > oldDigit ? digitOffset : -digitOffset;
                 }
 
                 // Slots animate one after another, not in parallel, so the full change takes

@@ -58,9 +58,9 @@ public class FurnitureManager : MonoBehaviour, ISave, ILoad
             }
             else
             {
-                foreach (var temporary in item.upgrades)
+                foreach (var upgrade in item.upgrades)
                 {
-                    temporary.roomObject.Remove();
+                    upgrade.roomObject.Remove();
                 }
             }
         }
@@ -123,9 +123,9 @@ public class FurnitureManager : MonoBehaviour, ISave, ILoad
             //перебор всех уровней что бы деактивировать все, так как меняется только одно
             //а если активировать один до перебора меняя новыйм возникает ошибка при перепрыгивании больше одного уровня
             var homeItem = GetHomeItem(homeItemType);
-            foreach (var temporary in homeItem.upgrades)
+            foreach (var upgrade in homeItem.upgrades)
             {
-                temporary.roomObject.Remove();
+                upgrade.roomObject.Remove();
             }
 
             _purchaisedItems[homeItemType] = level;
@@ -176,9 +176,9 @@ public class FurnitureManager : MonoBehaviour, ISave, ILoad
 
     public bool HasItem(EHomeItem homeItem)
     {
-        foreach (var temporary in _purchaisedItems)
+        foreach (var purchasedItem in _purchaisedItems)
         {
-            if (temporary.Key == homeItem)
+            if (purchasedItem.Key == homeItem)
             {
                 return true;
             }
@@ -192,11 +192,11 @@ public class FurnitureManager : MonoBehaviour, ISave, ILoad
     /// </summary>
     public int GetItemsLevel(EHomeItem homeItem)
     {
-        foreach (var temporary in _purchaisedItems)
+        foreach (var purchasedItem in _purchaisedItems)
         {
-            if (temporary.Key == homeItem)
+            if (purchasedItem.Key == homeItem)
             {
-                return temporary.Value;
+                return purchasedItem.Value;
             }
         }
 
@@ -263,16 +263,16 @@ public class FurnitureManager : MonoBehaviour, ISave, ILoad
         // A new dictionary is built from the save data, which detaches it from the saved instance.
         _purchaisedItems = new Dictionary<EHomeItem, int>(SaveSystem.Data.purchaisedItems);
 
-        foreach (var temporary in _purchaisedItems)
+        foreach (var purchasedItem in _purchaisedItems)
         {
             // A starting item saved above tier 0 still has its tier 0 object placed from Start, so
             // that object is removed first.
-            if (GameItemsDatabase.Instance.GetItemByType(temporary.Key).starting && temporary.Value != 0)
+            if (GameItemsDatabase.Instance.GetItemByType(purchasedItem.Key).starting && purchasedItem.Value != 0)
             {
-                RemoveStartHomeItem(temporary.Key);
+                RemoveStartHomeItem(purchasedItem.Key);
             }
 
-            GetRoomObject(temporary.Key, temporary.Value).Place(true);
+            GetRoomObject(purchasedItem.Key, purchasedItem.Value).Place(true);
         }
 
         OnAddItem?.Invoke();

@@ -220,9 +220,9 @@ public class GameItemsDatabase : MonoBehaviour
             return creativity;
         }
 
-        var val = value.starting && level == 0 ? 0: value.creativity;
+        var baseCreativity = value.starting && level == 0 ? 0: value.creativity;
         var levelValue = value.starting && level != 0 ? level - 1: level;
-        creativity = Mathf.RoundToInt(Mathf.Pow(value.multiplyCreativity, levelValue) * val);
+        creativity = Mathf.RoundToInt(Mathf.Pow(value.multiplyCreativity, levelValue) * baseCreativity);
 
         return creativity;
     }
@@ -241,9 +241,9 @@ public class GameItemsDatabase : MonoBehaviour
 
             return rest;
         }
-        var val = value.starting && level == 0 ? 1: value.rest;
+        var baseRest = value.starting && level == 0 ? 1: value.rest;
         var levelValue = value.starting && level != 0 ? level - 1: level;
-        rest = Mathf.Pow(value.multiplyRest, levelValue) * val;
+        rest = Mathf.Pow(value.multiplyRest, levelValue) * baseRest;
 
         return rest;
     }

@@ -32,9 +32,9 @@ public class MenuWindowsController : MonoBehaviour
     {
         // Initializers run before windows are deactivated, so panels can set themselves up while
         // still active.
-        foreach (var i in _uiIniters)
+        foreach (var uiIniter in _uiIniters)
         {
-            i.Init();
+            uiIniter.Init();
         }
 
         foreach (var item in _menuWindows)

@@ -134,9 +134,9 @@ public class MiniatureButtonUi : MonoBehaviour
     public void Hide(Action onComplete)
     {
         SetButtonInteractable(false);
-        var s = DOTween.Sequence();
-        s.Append(_rectTransform.DOAnchorPos(_hidePosition.anchoredPosition, _hideToTopDuration));
-        s.Append(_rectTransform.DOAnchorPos(_hidePositionOutside.anchoredPosition, _hideToOusideDuration)
+        var sequence = DOTween.Sequence();
+        sequence.Append(_rectTransform.DOAnchorPos(_hidePosition.anchoredPosition, _hideToTopDuration));
+        sequence.Append(_rectTransform.DOAnchorPos(_hidePositionOutside.anchoredPosition, _hideToOusideDuration)
             .OnComplete(() =>
             {
                 onComplete?.Invoke();
@@ -144,7 +144,7 @@ public class MiniatureButtonUi : MonoBehaviour
                 _outsideMask.enabled = true;
             }));
 
-        s.Append(_rectTransform.DOAnchorPos(_hidePositionInside.anchoredPosition,_hideToInsideDuration));
+        sequence.Append(_rectTransform.DOAnchorPos(_hidePositionInside.anchoredPosition,_hideToInsideDuration));
     }
 
     public void Fade()

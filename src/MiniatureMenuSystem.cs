@@ -125,18 +125,18 @@ public class MiniatureMenuSystem : UiIniter, ILoad
     
     private void CreatePreviewItem(EMiniatureModelType miniatureModelType)
     {
-        var pref = Instantiate(GameItemsDatabase.Instance.MiniaturePreviewPrefab, _previewPaintThisParent);
+        var preview = Instantiate(GameItemsDatabase.Instance.MiniaturePreviewPrefab, _previewPaintThisParent);
         var sprite = MiniaturesConfig.GetMiniatureMarketSprite(miniatureModelType);
-        pref.InitModelPreview(sprite, miniatureModelType, MiniaturesConfig.GetMiniatureName(miniatureModelType));
-        _currentMiniaturePreviews.Add(pref);
+        preview.InitModelPreview(sprite, miniatureModelType, MiniaturesConfig.GetMiniatureName(miniatureModelType));
+        _currentMiniaturePreviews.Add(preview);
     }
     
     private void CreatePreviewBoxItem(EMiniatureType groupModelType)
     {
-        var pref = Instantiate(GameItemsDatabase.Instance.MiniatureBoxPreviewPrefab, _previewBuyParent);
+        var preview = Instantiate(GameItemsDatabase.Instance.MiniatureBoxPreviewPrefab, _previewBuyParent);
         var sprite = MiniaturesConfig.GetGroupSprite(groupModelType);
-        pref.InitGroupPreview(sprite, groupModelType, null);
-        _currentBoxesPreviews.Add(pref);
+        preview.InitGroupPreview(sprite, groupModelType, null);
+        _currentBoxesPreviews.Add(preview);
     }
         
     /// <summary>

@@ -58,11 +58,11 @@ public class MiniaturesStatsVisual : MonoBehaviour
         int defaultHours = Mathf.RoundToInt(defaultPaintTime / 10f);
         // Integer hours are used here, so a default below 5 rounds to 0 hours and the division
         // yields infinity or NaN.
-        int bonusHours = Mathf.RoundToInt((defaultHours - modifiedHours) / (float)defaultHours * 100f);
+        int bonusPercent = Mathf.RoundToInt((defaultHours - modifiedHours) / (float)defaultHours * 100f);
         
         _currentWorkTime.text = $"{modifiedHours}{localizedHour}";
         _defaultWorkTime.text = $"{defaultHours}{localizedHour}";
-        _bonus.text = $"-{bonusHours}%";
+        _bonus.text = $"-{bonusPercent}%";
     }
 
     public void UpdateStats(int defaultPaintTime, int modifiedPaintTime, int price, int packLevel)

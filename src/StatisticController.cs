@@ -74,8 +74,8 @@ public class StatisticController : PannelUiController
         foreach (var item in FurnitureManager.Instance.PurchaisedItems)
         {
             var count = item.Value;
-            var bought = GameItemsDatabase.Instance.GetItemByType(item.Key).starting;
-            if (count == 0 && bought)
+            var isStarting = GameItemsDatabase.Instance.GetItemByType(item.Key).starting;
+            if (count == 0 && isStarting)
                 continue;
 
             if(count == 0)
@@ -83,7 +83,7 @@ public class StatisticController : PannelUiController
                 counter++;
             }
             else
-            if (count > 0 && !bought)
+            if (count > 0 && !isStarting)
             {
                 counter++;
             }

@@ -24,11 +24,11 @@ public class TilemapToObjects : MonoBehaviour
         for (int y = bounds.yMin; y < bounds.yMax; y++)
         {
             int column = 0;
-            for (int z = bounds.xMin; z < bounds.xMax; z++)
+            for (int cellX = bounds.xMin; cellX < bounds.xMax; cellX++)
             {
-                if (_tilemap.HasTile(new Vector3Int(z, y, 0)))
+                if (_tilemap.HasTile(new Vector3Int(cellX, y, 0)))
                 {
-                    Vector3 worldPosition = _tilemap.CellToWorld(new Vector3Int(z, y, 0));
+                    Vector3 worldPosition = _tilemap.CellToWorld(new Vector3Int(cellX, y, 0));
                     // Moves the object from the cell corner up by half a cell height.
                     worldPosition += new Vector3(0,_tilemap.cellSize.y * 0.5f,0);
                     var tile = Instantiate(_tilePrefab, worldPosition, Quaternion.identity, _parent);

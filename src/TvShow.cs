@@ -95,19 +95,19 @@ public class TvShow : MonoBehaviour
     {
         _tvModeParameterFmod = "Game";
 
-        int newFilmIndex = UnityEngine.Random.Range(0, maxLevel + 1);
+        int newGameIndex = UnityEngine.Random.Range(0, maxLevel + 1);
 
         // With maxLevel 0 there is only one game, so repeats are allowed there.
-        if (newFilmIndex == _gameIndex && maxLevel!= 0)
+        if (newGameIndex == _gameIndex && maxLevel!= 0)
         {
-            newFilmIndex += 1;
-            if (newFilmIndex > maxLevel) newFilmIndex = 0;
+            newGameIndex += 1;
+            if (newGameIndex > maxLevel) newGameIndex = 0;
         }
 
-        _gameIndex = newFilmIndex;
+        _gameIndex = newGameIndex;
 
         // Only three game states exist; a maxLevel above 2 can pick an index that plays nothing.
-        switch (newFilmIndex)
+        switch (newGameIndex)
         {
             case 0:
                 PlayAnimation(GAME_0);

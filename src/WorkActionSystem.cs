@@ -307,10 +307,10 @@ public class WorkActionSystem : ActionSystem, IActionExecutable, ISave, ILoad
     /// </summary>
     private float SetTimeForActionTypeA(float startDayFresh)
     {
-        float baseActionTime = 0.7f;
+        float freshExponent = 0.7f;
         float currentMaxFresh = GameItemsDatabase.Instance.GetActionFreshConfig().MaxFresh;
         float baseWorkTime = GetBaseWorkTimeForDay();
-        return Mathf.Clamp((Mathf.Pow(startDayFresh, baseActionTime)) / ((Mathf.Pow(currentMaxFresh, baseActionTime))/baseWorkTime), 0, float.MaxValue);
+        return Mathf.Clamp((Mathf.Pow(startDayFresh, freshExponent)) / ((Mathf.Pow(currentMaxFresh, freshExponent))/baseWorkTime), 0, float.MaxValue);
     }
     
     /// <summary>
