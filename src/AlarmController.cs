@@ -21,7 +21,7 @@ public class AlarmController : MonoBehaviour, ILoad
     private float _currentTime;
     private bool _isPlayingTimer;
     private bool _isAborted;
-    private CancellationTokenSource cancellationToken;
+    private CancellationTokenSource _cancellationTokenSource;
     private bool _isClockBought;
     private bool _isBlocked;
 
@@ -57,23 +57,23 @@ public class AlarmController : MonoBehaviour, ILoad
         if (!_isClockBought) return;
         
         Abort();
-        cancellationToken = new CancellationTokenSource();
+        _cancellationTokenSource = new CancellationTokenSource();
         _currentTime = _timerAlarm;
         _isPlayingTimer = true;
         _isAborted = false;
 
         try
         {
-            await UniTask.WaitUntil(IsTimeOver, cancellationToken: cancellationToken.Token);
+            await UniTask.WaitUntil(IsTimeOver, cancellationToken: _cancellationTokenSource.Token);
             // A cancelled WaitUntil throws and is caught below. The _isAborted checks cover the
             // remaining cases.
             _isPlayingTimer = false;
             if (_isAborted) return;
-            await UniTask.WaitUntil(IsLazy, cancellationToken: cancellationToken.Token);
+            await UniTask.WaitUntil(IsLazy, cancellationToken: _cancellationTokenSource.Token);
             if (_isAborted) return;
-            await UniTask.WaitUntil(CanGoWork, cancellationToken: cancellationToken.Token);
+            await UniTask.WaitUntil(CanGoWork, cancellationToken: _cancellationTokenSource.Token);
             if (_isAborted) return;
-            await UniTask.WaitUntil(() => _isBlocked == false,  cancellationToken: cancellationToken.Token);
+            await UniTask.WaitUntil(() => _isBlocked == false,  cancellationToken: _cancellationTokenSource.Token);
             if (_isAborted) return;
             PlayAlarm();
         }
@@ -84,8 +84,8 @@ public class AlarmController : MonoBehaviour, ILoad
 
     private void Abort()
     {
-        cancellationToken?.Cancel();
-        cancellationToken = null;
+        _cancellationTokenSource?.Cancel();
+        _cancellationTokenSource = null;
         _isAborted = true;
     }
 

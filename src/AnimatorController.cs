@@ -256,7 +256,7 @@ public class AnimatorController : MonoBehaviour
         WorkActionSystem.SetWindowStartDuration(AnimationsData.GetDuration(_workWindowStart));
         WorkActionSystem.SetWindowEndDuration(AnimationsData.GetDuration(_workWindowEnd));
 
-        WorkActionSystem.SetWindowBoxDuration(AnimationsData.GetDuration(_workBoxTiming));
+        WorkActionSystem.SetBoxDuration(AnimationsData.GetDuration(_workBoxTiming));
 
         WorkActionSystem.SetWindowIdleDuration(AnimationsData.GetDuration(_workWindowIdle));
         WorkActionSystem.SetTableSitDownDuration(AnimationsData.GetDuration(_workTableSitDown));

@@ -76,8 +76,8 @@ public class AnyActionSystem : ActionSystem, IActionExecutable, ILoad, ISave
     private AnyActionPlace _currentAction;
     // Is also able work when current sequence is think
     private bool _isThinkAfterAction = false;
-    private CancellationTokenSource _cancellationTokenSourceOne;
-    private CancellationTokenSource _cancellationTokenSourceTwo;
+    private CancellationTokenSource _cancellationTokenSourceThink;
+    private CancellationTokenSource _cancellationTokenSourceThinkAfterAction;
     private bool _isActivePhase;
     private bool IsEndingAnimation;
     private bool _isNoMoreSmoke;
@@ -315,8 +315,8 @@ public class AnyActionSystem : ActionSystem, IActionExecutable, ILoad, ISave
             _isThinkAfterAction = true;
             UpdateEndAnimationTime(_startThinkDuration, EAnyType.think);
 
-            _cancellationTokenSourceTwo = new CancellationTokenSource();
-            MoveAndThinkRandomlyLoop(_cancellationTokenSourceTwo.Token);
+            _cancellationTokenSourceThinkAfterAction = new CancellationTokenSource();
+            MoveAndThinkRandomlyLoop(_cancellationTokenSourceThinkAfterAction.Token);
         }
     }
 
@@ -435,8 +435,8 @@ public class AnyActionSystem : ActionSystem, IActionExecutable, ILoad, ISave
 
         // Each inserted think gets a fresh token source, and Interrupt cancels it. The call is not
         // awaited, so this method returns while the loop runs on.
-        _cancellationTokenSourceTwo = new CancellationTokenSource();
-        MoveAndThinkRandomlyLoop(_cancellationTokenSourceTwo.Token);
+        _cancellationTokenSourceThinkAfterAction = new CancellationTokenSource();
+        MoveAndThinkRandomlyLoop(_cancellationTokenSourceThinkAfterAction.Token);
     }
     
     public async void Execute()
@@ -454,8 +454,8 @@ public class AnyActionSystem : ActionSystem, IActionExecutable, ILoad, ISave
         // activity from the deck.
         if (sequenceTime <= timeLimitForThink)
         {
-            _cancellationTokenSourceOne = new CancellationTokenSource();
-            MoveAndThinkRandomlyLoop(_cancellationTokenSourceOne.Token);
+            _cancellationTokenSourceThink = new CancellationTokenSource();
+            MoveAndThinkRandomlyLoop(_cancellationTokenSourceThink.Token);
         }
         else
         {
@@ -545,8 +545,8 @@ public class AnyActionSystem : ActionSystem, IActionExecutable, ILoad, ISave
         _currentAction = null;
         _isThinkAfterAction = false;
         
-        _cancellationTokenSourceOne?.Cancel();
-        _cancellationTokenSourceTwo?.Cancel();
+        _cancellationTokenSourceThink?.Cancel();
+        _cancellationTokenSourceThinkAfterAction?.Cancel();
         IsSmoking = false;
     }
 

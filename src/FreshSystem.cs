@@ -48,13 +48,13 @@ public class FreshSystem : MonoBehaviour, ISave, ILoad
         FreshValue = FreshConfig.StartFresh;
         StartDayFresh = FreshValue;
         
-        FurnitureManager.Instance.OnAddCurrentItem += OnAddCofee;
+        FurnitureManager.Instance.OnAddCurrentItem += AddCurrentItemHandler;
     }
 
     private void OnDestroy()
     {
         _actionController.SleepActionSystem.OnWakeUp -= AwakeHandler;
-        FurnitureManager.Instance.OnAddCurrentItem -= OnAddCofee;
+        FurnitureManager.Instance.OnAddCurrentItem -= AddCurrentItemHandler;
     }
 
     private void Update()
@@ -78,7 +78,7 @@ public class FreshSystem : MonoBehaviour, ISave, ILoad
         }
     }
 
-    private void OnAddCofee(EHomeItem type, int level)
+    private void AddCurrentItemHandler(EHomeItem type, int level)
     {
         if (type == EHomeItem.Coffee)
             _coffeRestModificator = GameItemsDatabase.Instance.GetRest(type, level);

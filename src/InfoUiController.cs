@@ -34,16 +34,16 @@ public class InfoUiController : PannelUiController, ISave, ILoad {
         _infoButtonRectTransform      = _infoButton.GetComponent<RectTransform>();
         _statisticButtonRectTransform = _statisticButton.GetComponent<RectTransform>();
 
-        _infoButton.onClick.AddListener(ShowGamePanel);
-        _statisticButton.onClick.AddListener(ShowSoundPanel);
+        _infoButton.onClick.AddListener(ShowInfoPanel);
+        _statisticButton.onClick.AddListener(ShowStatisticPanel);
 
         // Starts with the info panel shown and the statistics panel hidden.
-        ShowGamePanel();
+        ShowInfoPanel();
     }
 
     private void OnDestroy() {
-        _infoButton.onClick.RemoveListener(ShowGamePanel);
-        _statisticButton.onClick.RemoveListener(ShowSoundPanel);
+        _infoButton.onClick.RemoveListener(ShowInfoPanel);
+        _statisticButton.onClick.RemoveListener(ShowStatisticPanel);
     }
 
     /// <summary>
@@ -56,7 +56,7 @@ public class InfoUiController : PannelUiController, ISave, ILoad {
         _statistic.FinishedMiniatureHandler();
     }
 
-    private void ShowGamePanel() {
+    private void ShowInfoPanel() {
         _info.Show();
         _infoButtonRectTransform.DOAnchorPos(_infoButtonHidePosition.anchoredPosition, _animationDuration)
                                 .SetEase(Ease.InOutSine);
@@ -67,7 +67,7 @@ public class InfoUiController : PannelUiController, ISave, ILoad {
                                      .SetEase(Ease.InOutSine);
     }
 
-    private void ShowSoundPanel() {
+    private void ShowStatisticPanel() {
         _statistic.Show();
         _statisticButtonRectTransform.DOAnchorPos(_statisticButtonHidePosition.anchoredPosition, _animationDuration)
                                      .SetEase(Ease.InOutSine);

@@ -108,7 +108,7 @@ public class WorkActionSystem : ActionSystem, IActionExecutable, ISave, ILoad
         MiniaturePaintSystem.PickUpNewMiniature();
         // Sets the window timer for this cycle. It must run before the window stage reads
         // _windowActionDuration.
-        SplitTimeForDeskAndWindow();
+        SetWindowWorkDuration();
         _phase = EWorkPhase.boxFinished;
         UpdateEndAnimationTime();
     }
@@ -305,7 +305,7 @@ public class WorkActionSystem : ActionSystem, IActionExecutable, ISave, ILoad
     /// Used when the starting fresh is below the max, and scales the base time by (fresh/max)^0.7.
     /// Example: fresh 50, max 100, base 600 gives 600 * 0.5^0.7, about 369.
     /// </summary>
-    private float SetTimeForActionTypeA(float startDayFresh)
+    private float GetWorkTimeBelowMaxFresh(float startDayFresh)
     {
         float freshExponent = 0.7f;
         float currentMaxFresh = GameItemsDatabase.Instance.GetActionFreshConfig().MaxFresh;
@@ -318,7 +318,7 @@ public class WorkActionSystem : ActionSystem, IActionExecutable, ISave, ILoad
     /// is positive, so every point over the max takes 7.5 off the base time. Example: fresh 110,
     /// max 100, base 600 gives 600 - 75 = 525. The result is clamped at 0.
     /// </summary>
-    private float SetTimeForActionTypeB(float startDayFresh)
+    private float GetWorkTimeAboveMaxFresh(float startDayFresh)
     {
         float actionFreshReduction = 7.5f;
         float currentMaxFresh = GameItemsDatabase.Instance.GetActionFreshConfig().MaxFresh;
@@ -326,7 +326,7 @@ public class WorkActionSystem : ActionSystem, IActionExecutable, ISave, ILoad
         return Mathf.Clamp(GetBaseWorkTimeForDay() - (startDayFresh - currentMaxFresh) * actionFreshReduction, 0, float.MaxValue);
     }
     
-    private void SplitTimeForDeskAndWindow()
+    private void SetWindowWorkDuration()
     {
         // The window work time is twice the configured window idle duration.
         _windowActionDuration.time = _windowWorkIdle * 2;
@@ -520,11 +520,11 @@ public class WorkActionSystem : ActionSystem, IActionExecutable, ISave, ILoad
         float minWorkPerDay = GameItemsDatabase.Instance.GetActionFreshConfig().MinWorkTimePerDay;
         if (FloatComparer.IsLessThan(startDayFresh, currentMaxFresh, 0.01f))
         {
-            Duration = SetTimeForActionTypeA(startDayFresh); 
+            Duration = GetWorkTimeBelowMaxFresh(startDayFresh); 
         }
         else if (FloatComparer.IsGreaterThan(startDayFresh, currentMaxFresh, 0.01f))
         {
-            Duration = SetTimeForActionTypeB(startDayFresh);
+            Duration = GetWorkTimeAboveMaxFresh(startDayFresh);
         }
         else if (FloatComparer.IsApproximatelyEquals(startDayFresh, currentMaxFresh, 0.01f))
         {
@@ -555,7 +555,7 @@ public class WorkActionSystem : ActionSystem, IActionExecutable, ISave, ILoad
         _windowEndDelay = duration;
     }
 
-    public void SetWindowBoxDuration(float duration)
+    public void SetBoxDuration(float duration)
     {
         _boxActionDuration = duration;
     }
