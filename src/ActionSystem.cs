@@ -68,7 +68,6 @@ public class ActionSystem : MonoBehaviour
 	protected async UniTask WaitWithTimerAsyncForWorkWithInterrupt(TimerClass timerClass, Action<float> onTickDelta = null,
 		CancellationToken token = default)
 	{
-		float elapsed = 0f;
 		// Counts down the shared timer in place, so the remaining time carries over to the caller
 		// after an interrupt.
 		while (timerClass.time > 0f && !IsInterrupted && !token.IsCancellationRequested)
@@ -78,14 +77,12 @@ public class ActionSystem : MonoBehaviour
 			float dt = Time.deltaTime;
 			timerClass.time -= dt;
 			onTickDelta?.Invoke(dt);
-			elapsed += dt;
 		}
 	}
 	
 	protected async UniTask WaitWithTimerAsyncForWorkOnTableWithInterrupt(string baseMessage, Action<float> onTickDelta = null,
 		CancellationToken token = default)
 	{
-		float totalElapsed = 0f;
 		while (!IsInterrupted && !token.IsCancellationRequested)
 		{
 			// Stops as soon as the paint system is missing or idle, so this wait has no time limit
@@ -98,8 +95,6 @@ public class ActionSystem : MonoBehaviour
 			await UniTask.Yield(PlayerLoopTiming.Update, token);
 
 			float dt = Time.deltaTime;
-			
-			totalElapsed += dt;
 			
 			onTickDelta?.Invoke(dt);
 		}

@@ -106,7 +106,7 @@ public class AnimationMixer : MonoBehaviour
         // When no clip is allowed, the stale chances are kept.
         if (allWeights == 0)
         {
-            Debug.LogError($"allWeights == 0!!!");
+            Debug.LogError("allWeights == 0!!!");
             return;
         }
         

@@ -578,8 +578,7 @@ public class AnimatorController : MonoBehaviour
 
         Vector3 currentPos = transform.position;
 
-        Vector2 dir = (nextTilePos - currentPos).normalized;
-        return dir;
+        return (nextTilePos - currentPos).normalized;
     }
 
     /// <summary>

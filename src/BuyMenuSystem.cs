@@ -182,11 +182,8 @@ public class BuyMenuSystem : UiIniter
     private void UpdateStats() 
     {
         if (_currentShownItem == null) throw new NullReferenceException("_currentShownItem = null!");
-        float relaxation;
-        int creativity;
-
-        relaxation = GameItemsDatabase.Instance.GetRest(_currentShownItem.homeItemType, _currentShownItem.level);
-        creativity = GameItemsDatabase.Instance.GetCreativity(_currentShownItem.homeItemType, _currentShownItem.level);
+        float relaxation = GameItemsDatabase.Instance.GetRest(_currentShownItem.homeItemType, _currentShownItem.level);
+        int creativity = GameItemsDatabase.Instance.GetCreativity(_currentShownItem.homeItemType, _currentShownItem.level);
         // Rest is stored as a multiplier; e.g. 1.25 becomes 2.5, which rounds to 2 for display.
         relaxation = ((relaxation-1)*10);
 

@@ -35,7 +35,7 @@ public class FreshSystem : MonoBehaviour, ISave, ILoad
 
     public bool IsBurnOut { get; private set; }
 
-    private StatsDebugger StatsDebugger => global::StatsDebugger.Instance;
+    private StatsDebugger StatsDebugger => StatsDebugger.Instance;
 
     private void Awake()
     {

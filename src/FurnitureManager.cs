@@ -75,7 +75,7 @@ public class FurnitureManager : MonoBehaviour, ISave, ILoad
         {
             if (homeItem.type == item)
             {
-                homeItem.upgrades[0].roomObject.Remove();
+                homeItem.upgrades[STARTING_TIER].roomObject.Remove();
             }
         }
     }
@@ -216,8 +216,7 @@ public class FurnitureManager : MonoBehaviour, ISave, ILoad
         {
             for (int i = 0; i < homeItem.upgrades.Length; i++)
             {
-                var flatValue = database.GetCreativity(homeItem.type, i);
-                creativity += flatValue;
+                creativity += database.GetCreativity(homeItem.type, i);
             }
         }
 
@@ -238,7 +237,7 @@ public class FurnitureManager : MonoBehaviour, ISave, ILoad
         {
             for (int i = 0; i < homeItem.upgrades.Length; i++)
             {
-                if (database.GetItemByType(homeItem.type).starting && i == 0)
+                if (database.GetItemByType(homeItem.type).starting && i == STARTING_TIER)
                 {
                     continue;
                 }
@@ -267,7 +266,7 @@ public class FurnitureManager : MonoBehaviour, ISave, ILoad
         {
             // A starting item saved above tier 0 still has its tier 0 object placed from Start, so
             // that object is removed first.
-            if (GameItemsDatabase.Instance.GetItemByType(purchasedItem.Key).starting && purchasedItem.Value != 0)
+            if (GameItemsDatabase.Instance.GetItemByType(purchasedItem.Key).starting && purchasedItem.Value != STARTING_TIER)
             {
                 RemoveStartHomeItem(purchasedItem.Key);
             }

@@ -200,8 +200,7 @@ public class GameItemsDatabase : MonoBehaviour
         // unit, not on the final price.
         var output = Mathf.Pow(value.multiplyCost, level - System.Convert.ToInt32(value.starting)) * value.costWeight;
         price = (int)output;
-        var finalPrice = price * _costMultiplier;   
-        return finalPrice;
+        return price * _costMultiplier;
     }
 
     /// <summary>

@@ -61,22 +61,14 @@ public class MiniaturesUiController : PannelUiController
 
     private void SubscribeToAllButtons()
     {
-        MiniatureButtonUi[] miniatureButtonUis = _miniatureButtonsUis;
-
-        for (int i = 0; i < miniatureButtonUis.Length; i++)
-        {
-            miniatureButtonUis[i].OnClicked += ShowHandle;
-        }
+        foreach (MiniatureButtonUi button in _miniatureButtonsUis)
+            button.OnClicked += ShowHandle;
     }
 
     private void UnsubscribeToAllButtons()
     {
-        MiniatureButtonUi[] miniatureButtonUis = _miniatureButtonsUis;
-
-        for (int i = 0; i < miniatureButtonUis.Length; i++)
-        {
-            miniatureButtonUis[i].OnClicked -= ShowHandle;
-        }
+        foreach (MiniatureButtonUi button in _miniatureButtonsUis)
+            button.OnClicked -= ShowHandle;
     }
 
     public void ResetHandle()

@@ -102,8 +102,7 @@ public class ResizeVisualController : MonoBehaviour
         _spriteRenderer.transform.localScale = _defaultScale;
         
         _scaleTween = _spriteRenderer.transform
-            .DOPunchScale(_defaultScale * 0.2f, _animattionDuration, 10, 1)
-;
+            .DOPunchScale(_defaultScale * 0.2f, _animattionDuration, 10, 1);
     }
     
     /// <summary>

@@ -122,9 +122,7 @@ public class SO_MiniaturesData : ScriptableObject
     {
 
         var data = miniatures.Find(x => x.miniatureModelType == modelType);
-        var type = data.groupType;
-
-        return type;
+        return data.groupType;
     }
     
     public float GetMiniaturePaintCoefficient(EMiniatureModelType modelType)

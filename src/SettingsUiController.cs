@@ -69,9 +69,9 @@ public class SettingsUiController : PannelUiController
     void ShowSoundPanel()
     {
         _sound.Show();
-        _soundButtonRectTransform.DOAnchorPos(_soundButtonHidePosition.anchoredPosition, _animationDuration).SetEase(Ease.InCirc); ;
+        _soundButtonRectTransform.DOAnchorPos(_soundButtonHidePosition.anchoredPosition, _animationDuration).SetEase(Ease.InCirc);
 
         _game.Hide();
-        _gameButtonRectTransform.DOAnchorPos(_gameButtonShowPosition.anchoredPosition, _animationDuration).SetEase(Ease.InCirc); ;
+        _gameButtonRectTransform.DOAnchorPos(_gameButtonShowPosition.anchoredPosition, _animationDuration).SetEase(Ease.InCirc);
     }
 }

@@ -217,8 +217,7 @@ public class SoundManager : MonoBehaviour
         GenreIdString = genreId.ToString();
         GenreIdEnum = genreId;
 
-        var system = FMODUnity.RuntimeManager.StudioSystem;
-        system.setParameterByNameWithLabel("Genre", GenreIdString);
+        FMODUnity.RuntimeManager.StudioSystem.setParameterByNameWithLabel("Genre", GenreIdString);
     }
 
     public void ChangeTrackLofi(LofiTrackListingEnum lofiTrackId)
