@@ -380,13 +380,13 @@ public static partial class Scene
 		SellSaveMiniatureController controller = Add<SellSaveMiniatureController>(panel, "_panel", Add<Image>(panel),
 			"_timer", UiLabel("SellTimer", panel, null, y: 50f), "_sellButton", sell, "_saveButton", keep, "_centralPosition", UiMarker("SellCenter", panel, 0f, 0f));
 
-		GameObject dust = Obj("SoldMiniPlace");
-		dust.transform.position = new Vector3(1.5f, 0.75f, 0f);
-		SpriteRenderer mini = Add<SpriteRenderer>(Obj("SoldMini", dust), "sprite", Blank("sold_mini"));
+		GameObject soldPlace = Obj("SoldMiniPlace");
+		soldPlace.transform.position = new Vector3(1.5f, 0.75f, 0f);
+		SpriteRenderer mini = Add<SpriteRenderer>(Obj("SoldMini", soldPlace), "sprite", Blank("sold_mini"));
 		mini.enabled = false;
-		GameObject puff = Obj("SoldDust", dust, false);
+		GameObject puff = Obj("SoldDust", soldPlace, false);
 		Add<Animator>(puff, "runtimeAnimatorController", new RuntimeAnimatorController { name = "Dust", animationClips = new[] { new AnimationClip { name = "Dust", length = 0.5f } } });
-		Add<SellMiniatureDistController>(panel, "_spriteDropAndSquash", Add<SpriteDropAndSquash>(dust, "_playOnStart", false, "_spriteRanderer", mini, "_dustGameObject", puff));
+		Add<SellMiniatureDistController>(panel, "_spriteDropAndSquash", Add<SpriteDropAndSquash>(soldPlace, "_playOnStart", false, "_spriteRanderer", mini, "_dustGameObject", puff));
 		return controller;
 	}
 

@@ -22,7 +22,7 @@ namespace UnityEngine
 		internal static readonly List<Component> starts = new List<Component>();
 		internal static readonly List<Object> doomed = new List<Object>();
 		internal static readonly List<(MonoBehaviour o, string m, double at)> timers = new List<(MonoBehaviour, string, double)>();
-		static readonly List<Coroutine> cos = new List<Coroutine>();
+		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly Dictionary<(Type, string), MethodInfo> msgs = new Dictionary<(Type, string), MethodInfo>();
 		static readonly LoopContext ctx = new LoopContext();
 		static double fixedAcc;
@@ -69,8 +69,8 @@ namespace UnityEngine
 			}
 			Time.deltaTime = dt;
 			Each("Update");
-			foreach (var c in cos.ToArray())
-				if (!c.done && !(c.wait is WaitForEndOfFrame) && Ready(c))
+			foreach (var c in coroutines.ToArray())
+				if (!c.done && Ready(c))
 					Advance(c);
 			var due = timers.Where(x => x.at <= Time.t + 1e-5).ToArray();
 			timers.RemoveAll(x => x.at <= Time.t + 1e-5);
@@ -91,10 +91,7 @@ namespace UnityEngine
 			Raise(OnUpdate);
 			Each("LateUpdate");
 			Raise(OnLateUpdate);
-			foreach (var c in cos.ToArray())
-				if (!c.done && c.wait is WaitForEndOfFrame)
-					Advance(c);
-			cos.RemoveAll(c => c.done);
+			coroutines.RemoveAll(c => c.done);
 			var d = doomed.ToArray();
 			doomed.Clear();
 			foreach (var o in d)
@@ -118,7 +115,7 @@ namespace UnityEngine
 			starts.Clear();
 			doomed.Clear();
 			timers.Clear();
-			cos.Clear();
+			coroutines.Clear();
 			ctx.Clear();
 			fixedAcc = 0;
 			Time.t = Time.ut = 0;
@@ -169,15 +166,15 @@ namespace UnityEngine
 			}
 			var c = new Coroutine { owner = o };
 			c.stack.Push(e);
-			cos.Add(c);
+			coroutines.Add(c);
 			Advance(c);
 			return c;
 		}
 
-		internal static void StopAll(MonoBehaviour o, IEnumerator e)
+		internal static void StopAll(MonoBehaviour o)
 		{
-			foreach (var c in cos)
-				if (ReferenceEquals(c.owner, o) && (e == null || c.stack.Last() == e))
+			foreach (var c in coroutines)
+				if (ReferenceEquals(c.owner, o))
 					c.done = true;
 		}
 
@@ -193,7 +190,6 @@ namespace UnityEngine
 				{
 					case WaitForSeconds _: return Time.t >= c.until - 1e-5;
 					case WaitForSecondsRealtime _: return Time.ut >= c.until - 1e-5;
-					case WaitUntil w: return w.p();
 					case Coroutine o: return o.done;
 					default: return true;
 				}
@@ -288,8 +284,6 @@ namespace UnityEngine
 	{
 		internal static double t, ut;
 		public static float time => (float)t;
-		public static float unscaledTime => (float)ut;
-		public static float realtimeSinceStartup => (float)ut;
 		public static float deltaTime { get; internal set; } = GameLoop.Step;
 		public static float unscaledDeltaTime { get; internal set; } = GameLoop.Step;
 		public static float fixedDeltaTime { get; set; } = GameLoop.Step;
@@ -299,27 +293,23 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static HashSet<KeyCode> next = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		static int nextMouse, downMouse, upMouse;
+		static HashSet<KeyCode> next = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+		static int nextMouse, downMouse;
 
 		public static Vector3 mousePosition { get; set; }
 
-		// Host side: these keys / this mouse button are down during the next frame (and up the frame after).
+		// Host side: these keys / this mouse button are down during the next frame.
 		public static void Press(params KeyCode[] keys) => next.UnionWith(keys);
 		public static void PressMouse(int button) => nextMouse |= 1 << button;
 
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKey(KeyCode key) => down.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 		public static bool GetMouseButtonDown(int button) => (downMouse & 1 << button) != 0;
-		public static bool GetMouseButton(int button) => (downMouse & 1 << button) != 0;
-		public static bool GetMouseButtonUp(int button) => (upMouse & 1 << button) != 0;
 
 		internal static void Next()
 		{
-			(up, down, next) = (down, next, up);
+			(down, next) = (next, down);
 			next.Clear();
-			upMouse = downMouse;
 			downMouse = nextMouse;
 			nextMouse = 0;
 		}
@@ -328,8 +318,7 @@ namespace UnityEngine
 		{
 			next.Clear();
 			down.Clear();
-			up.Clear();
-			nextMouse = downMouse = upMouse = 0;
+			nextMouse = downMouse = 0;
 			mousePosition = default;
 		}
 	}

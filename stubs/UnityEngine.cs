@@ -55,7 +55,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object => Clone(original, null, false, default);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false, default);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Clone(original, parent, true, position);
 
@@ -386,7 +385,7 @@ namespace UnityEngine
 		internal void Deactivate(bool objectOff)
 		{
 			if (objectOff && this is MonoBehaviour m)
-				GameLoop.StopAll(m, null);
+				GameLoop.StopAll(m);
 			if (!onEnabled)
 				return;
 			onEnabled = false;
@@ -398,7 +397,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public void SendMessage(string methodName) => go.SendMessage(methodName);
 	}
 
 	public class Behaviour : Component
@@ -436,8 +434,6 @@ namespace UnityEngine
 				routine.done = true;
 		}
 
-		public void StopCoroutine(IEnumerator routine) => GameLoop.StopAll(this, routine);
-		public void StopAllCoroutines() => GameLoop.StopAll(this, null);
 		public void Invoke(string methodName, float time) => GameLoop.timers.Add((this, methodName, Time.t + time));
 		public void CancelInvoke(string methodName) => GameLoop.timers.RemoveAll(x => x.o == this && x.m == methodName);
 	}
@@ -548,14 +544,6 @@ namespace UnityEngine
 	{
 		internal readonly float t;
 		public WaitForSecondsRealtime(float time) { t = time; }
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public sealed class WaitUntil : YieldInstruction
-	{
-		internal readonly Func<bool> p;
-		public WaitUntil(Func<bool> predicate) { p = predicate; }
 	}
 
 	public static class PlayerPrefs
